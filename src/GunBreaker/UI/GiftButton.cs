@@ -1,0 +1,39 @@
+namespace GunBreaker.UI
+{
+    using UnityEngine;
+    using UnityEngine.UI;
+    using GunBreaker.Managers;
+
+    /// <summary>
+    /// Hides itself once the reward for RewardKeyToCheck has been given.
+    /// </summary>
+    public class GiftButton : MonoBehaviour
+    {
+        public RewardsManager.RewardKeys RewardKeyToCheck;
+
+        // Use this for initialization
+        void Start()
+        {
+            // Hidden at once if the reward was given earlier; the handler subscribed below hides
+            // it when it is given later.
+            if (Unify.Singleton<RewardsManager>.Instance.IsRewardGiven(RewardKeyToCheck))
+                gameObject.SetActive(false);
+
+            Unify.Singleton<RewardsManager>.Instance.OnRewardGiven += I_OnGunRewarded;
+        }
+
+        private void I_OnGunRewarded(RewardsManager sender, RewardsManager.RewardBundle target)
+        {
+            // Rewards with any other key leave the button alone.
+            if (target.RewardKey == RewardKeyToCheck)
+                gameObject.SetActive(false);
+
+        }
+
+        // Update is called once per frame
+        void Update()
+        {
+
+        }
+    }
+}

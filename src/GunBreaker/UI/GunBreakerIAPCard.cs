@@ -1,0 +1,37 @@
+using UnityEngine;
+using GunBreaker.Managers;
+
+namespace GunBreaker.UI
+{
+    /// <summary>
+    /// Hides itself once the reward for RewardKeyToCheck has been given.
+    /// </summary>
+    public class GunBreakerIAPCard : MonoBehaviour
+    {
+        public RewardsManager.RewardKeys RewardKeyToCheck;
+        // Use this for initialization
+        void Start()
+        {
+            // Hidden at once if the reward was given earlier; the handler subscribed below hides
+            // it if it is given later.
+            if (Unify.Singleton<RewardsManager>.Instance.IsRewardGiven(RewardKeyToCheck))
+                gameObject.SetActive(false);
+
+            Unify.Singleton<RewardsManager>.Instance.OnRewardGiven += I_OnGunRewarded;
+        }
+
+        private void I_OnGunRewarded(RewardsManager sender, RewardsManager.RewardBundle target)
+        {
+            // Rewards with any other key leave the card alone.
+            if (target.RewardKey == RewardKeyToCheck)
+                gameObject.SetActive(false);
+
+        }
+
+        // Update is called once per frame
+        void Update()
+        {
+
+        }
+    }
+}

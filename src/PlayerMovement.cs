@@ -1,0 +1,66 @@
+using UnityEngine;
+
+public class PlayerMovement : MonoBehaviour
+{
+    private Rigidbody rb;
+    private float v;
+    private float h;
+    private Vector3 moveDir;
+    private float xRot;
+
+    [SerializeField] private float speed = 5f;
+    [SerializeField] private float rotSpeed = 5f;
+    /// <summary>
+    /// Holds a layer number, compared directly with GameObject.layer, not a bitmask.
+    /// </summary>
+    private int layerMask = 8;
+
+    void Start()
+    {
+        rb = GetComponent<Rigidbody>();
+    }
+
+    void Update()
+    {
+        PlayerInput();
+    }
+
+    /// <summary>
+    /// Rotation runs before movement so TransformDirection uses this step's heading.
+    /// </summary>
+    void FixedUpdate()
+    {
+        PlayerRotation();
+        Movement();
+    }
+
+    private void Movement()
+    {
+        moveDir = new Vector3(h, 0f, v);
+        // With speed 5 and a 0.02 s step, full axis input moves 0.1 units per step.
+        rb.MovePosition(rb.position + transform.TransformDirection(moveDir) * speed * Time.fixedDeltaTime);
+    }
+
+    private void PlayerInput()
+    {
+        v = Input.GetAxis("Vertical");
+        h = Input.GetAxis("Horizontal");
+    }
+
+    private void PlayerRotation()
+    {
+        xRot += Input.GetAxis("Mouse X") * rotSpeed;
+
+        Quaternion yRotation = Quaternion.Euler(0f, xRot, 0f);
+
+        transform.rotation = yRotation;
+    }
+
+    void OnCollisionEnter(Collision collision)
+    {
+        if (collision.gameObject.layer == layerMask)
+        {
+            AudioManager.instance.PlayClip(3, transform.position);
+        }
+    }
+}
