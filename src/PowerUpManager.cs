@@ -111,6 +111,8 @@ public class PowerUpManager : Singleton<PowerUpManager>
 
 		FuryPowerUpIndicaror.gameObject.SetActive(false);
 		MoneyPowerUpIndicaror.gameObject.SetActive(false);
+
+		ScheduleInitialPowerUpButton();
 	}
 	#endregion
 
@@ -288,6 +290,7 @@ public void FuryButtonWasTapped(){
 		tapHandLastTimeScheduler = LaunchTapHand(time, FuryPowerUpButton.transform);
 		if(currentTapHand < TapHandCount){
 			StartCoroutine(tapHandLastTimeScheduler);
+			tapHandScheduled = true;
             currentTapHand++;
             PlayerPrefs.SetInt ("ShowTapHand", currentTapHand);
         }
@@ -429,6 +432,7 @@ public void FuryButtonWasTapped(){
 		tapHandLastTimeScheduler = LaunchTapHand(time,MoneyPowerUpButton.transform);
 		if(currentTapHand < TapHandCount){
 			StartCoroutine(tapHandLastTimeScheduler);
+			tapHandScheduled = true;
             currentTapHand++;
             PlayerPrefs.SetInt ("ShowTapHand", currentTapHand);
         }
@@ -473,6 +477,7 @@ public void FuryButtonWasTapped(){
 	private IEnumerator LaunchTapHand(float rnd, Transform anchor){
 		yield return StartCoroutine(CoroutineUtil.WaitForRealSeconds(rnd));
 
+		tapHandScheduled = false;
 		TapHand.localPosition = anchor.localPosition;
 		TapHand.gameObject.SetActive(true);
 	}
@@ -512,12 +517,25 @@ public void FuryButtonWasTapped(){
 			}
 		}
 
+		// Only the timed power-ups show their indicator; they end once its fill runs out. The
+		// Quick variants are ended by PowerUpV2.
+		if(furyPowerUpOn && FuryPowerUpIndicaror.gameObject.activeSelf){
+			float fill = (FuryPowerUpDuration - (Time.unscaledTime - furyPowerUpStartTime)) / FuryPowerUpDuration;
+			FuryPowerUpIndicaror.GetComponentInChildren<FillPowerUpIndicator>().SetFill(fill);
+			if(fill <= 0){
+				FuryPowerUpOff();
+			}
+		}
+
 		if(moneyPowerUpOn){
 
-			// Unlike the button fills, this is not clamped and can go below 0 after the duration
-			// ends.
+			// Unlike the button fills, this is not clamped; the timed power-up ends once it
+			// reaches 0.
 			float fill = (MoneyPowerUpDuration - (Time.unscaledTime - moneyPowerUpStartTime)) / MoneyPowerUpDuration;
 			MoneyPowerUpIndicaror.GetComponentInChildren<FillPowerUpIndicator>().SetFill(fill);
+			if(fill <= 0 && MoneyPowerUpIndicaror.gameObject.activeSelf){
+				MoneyPowerUpOff();
+			}
 
 			// Counts frames, not seconds. At 60 fps and 3 seconds, a burst spawns on frames 0,
 			// 180, 360 and so on; the count must not reach a zero divisor.

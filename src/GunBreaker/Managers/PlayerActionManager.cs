@@ -590,10 +590,10 @@ namespace GunBreaker.Managers
                                         posibilities.Remove(p);
                                     }
                                 }
-                                // The clamped id counts within the filtered list but is assigned
-                                // to the unfiltered bombList.
+                                // The clamped id counts within the filtered list; the chosen
+                                // entry is set by its index in the unfiltered bombList.
                                 int id = Mathf.Clamp((int)turretLevel, 0, posibilities.Count - 1);
-                                LeftTurretActor.bombType = id;
+                                LeftTurretActor.bombType = Array.IndexOf(LeftTurretActor.bombList, posibilities.ElementAtOrDefault(id));
                             }
                         }
                     }
@@ -660,7 +660,7 @@ namespace GunBreaker.Managers
                                     }
                                 }
                                 int id = Mathf.Clamp((int)turretLevel, 0, posibilities.Count - 1);
-                                RightTurretActor.bombType = id;
+                                RightTurretActor.bombType = Array.IndexOf(RightTurretActor.bombList, posibilities.ElementAtOrDefault(id));
                             }
                         }
                     }
