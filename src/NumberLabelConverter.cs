@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 
 /// <summary>
@@ -23,7 +24,8 @@ public static class NumberLabelConverter
         double scaled = value / 1000000;
         int letter = 0;
 
-        while (scaled >= 1000 && letter < letters.Length - 1)
+        // Rounded first, so 999,999,999 with 2 decimals reads 1.00 B rather than 1000.00 M.
+        while (Math.Round(scaled, decimalPlaces) >= 1000 && letter < letters.Length - 1)
         {
             scaled /= 1000;
             letter++;

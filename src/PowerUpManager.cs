@@ -157,11 +157,12 @@ public void FuryButtonWasTapped(){
 	}
 
 	/// <summary>
-	/// Sets only the multipliers and force field; it leaves the indicator, scheduling and start
-	/// time alone.
+	/// Sets only the multipliers and force field and hides the timed indicator, so a timed fury's
+	/// end does not cut it short; it leaves scheduling and start time alone.
 	/// </summary>
 	public void QuickFuryPowerUpOn(){
 		Gun.SelectedGun.GunObject.GetComponent<ForceField>().CreateForceField();
+		FuryPowerUpIndicaror.gameObject.SetActive(false);
 		fireRateMultipliyer = 1 + FireRatePowerUp;
 		damageMultipliyer = 1 + DamagePowerUp;
 		furyPowerUpOn = true;
@@ -372,6 +373,7 @@ public void FuryButtonWasTapped(){
 	
 	public void QuickMoneyPowerUpOn(){
         moneyPowerUpStartTime = Time.unscaledTime;
+		MoneyPowerUpIndicaror.gameObject.SetActive(false);
 		moneyPowerUpOn = true;
         moneyPowerUpCountDown = 0;
 	}

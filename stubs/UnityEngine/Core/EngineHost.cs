@@ -15,8 +15,7 @@ namespace UnityEngine
     {
         public static int TouchCount;
         public static bool IsEditor;
-        public static int ScreenWidth = 1080;
-        public static int ScreenHeight = 1920;
+        public static int ScreenWidth = 1080, ScreenHeight = 1920;
 
         /// <summary>The scene SceneManager.LoadScene last asked for.</summary>
         public static string RequestedScene { get; internal set; }
@@ -125,7 +124,7 @@ namespace UnityEngine
             Resources.assets.Add(new KeyValuePair<string, Object>(path, asset));
         }
 
-        /// <summary>Destroys every object and clears time, input, PlayerPrefs, tweens and the SDK stand-ins.</summary>
+        /// <summary>Destroys every object and clears time, input, device state, PlayerPrefs, tweens and the SDK stand-ins.</summary>
         public static void Reset()
         {
             World.Clear();
@@ -136,6 +135,9 @@ namespace UnityEngine
             Input.axes.Clear();
             TouchCount = 0;
             IsEditor = false;
+            ScreenWidth = 1080;
+            ScreenHeight = 1920;
+            AudioListener.volume = 1f;
             PlayerPrefs.values.Clear();
             Resources.assets.Clear();
             RequestedScene = null;

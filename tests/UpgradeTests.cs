@@ -1,0 +1,121 @@
+using System.Linq;
+using GunBreaker.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Jobs 11 and 12: the upgrade shop and the rewarded upgrade.</summary>
+public class UpgradeTests : EngineTest
+{
+    [Fact]
+    public void BuyingALevelSpendsCoinsSavesItAndRaisesWhatAFragmentPays()
+    {
+        PlayerPrefs.SetString("Coins", "300");
+        GameScene s = Scene();
+        Run(0.1f);
+        Upgrade card = Object.FindObjectsOfType<Upgrade>().Single(c => c.Type == UpgradeType.Coins);
+        Assert.Equal(("0", "1", "100"), (card.EffectText.text, card.LevelText.text, card.PriceText.text));
+
+        card.Buy();
+        Assert.Equal("200", s.Coins.TotalCoinsText.text);
+        Assert.Equal(("1", "2", "150"), (card.EffectText.text, card.LevelText.text, card.PriceText.text));
+        Assert.Equal(2, PlayerPrefs.GetInt("UpgradeCoins"));
+
+        Fragment(s);
+        Assert.Equal("202", s.Coins.TotalCoinsText.text);
+    }
+
+    [Fact]
+    public void BuyNeedsThePriceInCoins()
+    {
+        PlayerPrefs.SetString("Coins", "49");
+        GameScene s = Scene();
+        Run(0.1f);
+        s.PowerCard.Buy();
+        Assert.Equal(("49", "1"), (s.Coins.TotalCoinsText.text, s.PowerCard.LevelText.text));
+        Assert.False(PlayerPrefs.HasKey("UpgradePower"));
+
+        Fragment(s);
+        s.PowerCard.Buy();
+        Assert.Equal(("0", "2"), (s.Coins.TotalCoinsText.text, s.PowerCard.LevelText.text));
+    }
+
+    [Fact]
+    public void SavedLevelsFeedEveryReader()
+    {
+        PlayerPrefs.SetInt("UpgradeCoins", 3);
+        PlayerPrefs.SetInt("UpgradeSpeed", 3);
+        PlayerPrefs.SetInt("UpgradeFuryDurationPowerUp", 2);
+        GameScene s = Scene(x =>
+        {
+            Card<Upgrade>(x, UpgradeType.FuryDurationPowerUp, 1f, 1f);
+            Card<Upgrade>(x, UpgradeType.MoneyDurationPowerUp, 3f, 1f);
+        });
+        Run(0.1f);
+
+        Fragment(s);
+        Assert.Equal("3", s.Coins.TotalCoinsText.text);
+        s.Speed.Press();
+        Assert.Equal(0.3f, s.Speed.FillImage.fillAmount, 4);
+
+        s.PowerUps.FuryButtonWasTapped();
+        var fury = s.PowerUps.PowerUpPopUp.GetComponent<PowerUpPopUp>();
+        Assert.Equal(("12", "22"), (fury.CollectText.text, fury.CollectX3Text.text));
+        s.PowerUps.MoneyButtonWasTapped();
+        var money = s.PowerUps.CoinsBurstPopUp.GetComponent<CoinBurstPopUp>();
+        Assert.Equal(("13", "23"), (money.CollectText.text, money.CollectX3Text.text));
+    }
+
+    [Fact]
+    public void DoubleCoinsTakesEffectAfterTheRewardedVideo()
+    {
+        RewardedVideoUpgrade reward = null;
+        GameScene s = Scene(x =>
+        {
+            reward = Child(x.Root, "DoubleCoins").AddComponent<RewardedVideoUpgrade>();
+            reward.Type = RewardedUpgradeType.DoubleCoins;
+            reward.Duration = 30f;
+        });
+        Run(0.1f);
+        reward.Watch();
+        Run(1f);
+        Assert.Equal(IronSourceAdUnits.REWARDED_VIDEO, IronSource.Agent.PlayingAdUnit);
+        Fragment(s);
+        Assert.Equal("1", s.Coins.TotalCoinsText.text);
+
+        Run(1.5f);
+        Fragment(s);
+        Assert.Equal("3", s.Coins.TotalCoinsText.text);
+
+        Run(30f);
+        Fragment(s);
+        Assert.Equal("4", s.Coins.TotalCoinsText.text);
+    }
+
+    /// <summary>One block fragment hits something: it pays the fragment rate plus the Coins upgrade.</summary>
+    static void Fragment(GameScene s)
+    {
+        Object.Instantiate(s.BulletPrefab.ExplosionPrefab).gameObject.SendMessage("OnParticleCollision", s.Root);
+    }
+
+    internal static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go;
+    }
+
+    internal static T Card<T>(GameScene s, UpgradeType type, float effect, float step) where T : Upgrade
+    {
+        T card = Child(s.Root, type + "Card").AddComponent<T>();
+        card.Type = type;
+        card.StartEffect = effect;
+        card.EffectIncreasePerLevel = step;
+        card.StartPrice = 100;
+        card.PriceIncreasePerLevel = 0.5f;
+        card.EffectText = Child(card.gameObject, "Effect").AddComponent<Text>();
+        card.LevelText = Child(card.gameObject, "Level").AddComponent<Text>();
+        card.PriceText = Child(card.gameObject, "Price").AddComponent<Text>();
+        return card;
+    }
+}
