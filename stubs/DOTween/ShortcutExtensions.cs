@@ -45,29 +45,21 @@ namespace DG.Tweening
         /// <summary>Tweens localScale.x to endValue; y and z keep their current values.</summary>
         public static Tweener DOScaleX(this Transform target, float endValue, float duration)
         {
-            Tweener t = new Tweener(duration, target);
-            float start = 0f;
-            t.onStartup = () => start = target.localScale.x;
-            t.apply = e =>
+            return DOTween.To(() => target.localScale.x, x =>
             {
                 Vector3 s = target.localScale;
-                target.localScale = new Vector3(start + (endValue - start) * e, s.y, s.z);
-            };
-            return t;
+                target.localScale = new Vector3(x, s.y, s.z);
+            }, endValue, duration, target);
         }
 
         /// <summary>Tweens localPosition.y to endValue; x and z keep their current values.</summary>
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
-            Tweener t = new Tweener(duration, target);
-            float start = 0f;
-            t.onStartup = () => start = target.localPosition.y;
-            t.apply = e =>
+            return DOTween.To(() => target.localPosition.y, y =>
             {
                 Vector3 p = target.localPosition;
-                target.localPosition = new Vector3(p.x, start + (endValue - start) * e, p.z);
-            };
-            return t;
+                target.localPosition = new Vector3(p.x, y, p.z);
+            }, endValue, duration, target);
         }
 
         /// <summary>

@@ -174,7 +174,13 @@ namespace DG.Tweening
         /// <summary>Tweens a float from the getter's value (read when the tween starts) to endValue.</summary>
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            Tweener t = new Tweener(duration, null);
+            return To(getter, setter, endValue, duration, null);
+        }
+
+        /// <summary>The same, stopped when target is destroyed (the one-axis shortcut tweens).</summary>
+        internal static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration, UnityEngine.Object target)
+        {
+            Tweener t = new Tweener(duration, target);
             float start = 0f;
             t.onStartup = () => start = getter();
             t.apply = e => setter(start + (endValue - start) * e);

@@ -124,27 +124,22 @@ namespace UnityEngine
         public Color Evaluate(float time)
         {
             time = Mathf.Clamp01(time);
-            Color c = Color.white;
-            var ck = m_ColorKeys;
-            if (ck.Length > 0)
-            {
-                int i = 0;
-                while (i < ck.Length && ck[i].time < time) i++;
-                if (i == 0) c = ck[0].color;
-                else if (i == ck.Length) c = ck[ck.Length - 1].color;
-                else c = Color.Lerp(ck[i - 1].color, ck[i].color, Fraction(ck[i - 1].time, ck[i].time, time));
-            }
-            float alpha = 1f;
-            var ak = m_AlphaKeys;
-            if (ak.Length > 0)
-            {
-                int i = 0;
-                while (i < ak.Length && ak[i].time < time) i++;
-                if (i == 0) alpha = ak[0].alpha;
-                else if (i == ak.Length) alpha = ak[ak.Length - 1].alpha;
-                else alpha = Mathf.Lerp(ak[i - 1].alpha, ak[i].alpha, Fraction(ak[i - 1].time, ak[i].time, time));
-            }
+            Color c = Blend(m_ColorKeys, k => k.time, k => k.color, Color.Lerp, time, Color.white);
+            float alpha = Blend(m_AlphaKeys, k => k.time, k => k.alpha, Mathf.Lerp, time, 1f);
             return new Color(c.r, c.g, c.b, alpha);
+        }
+
+        /// <summary>The value between the keys around time; before the first or past the last key, that key's
+        /// value; with no keys, none.</summary>
+        private static TValue Blend<TKey, TValue>(TKey[] keys, Func<TKey, float> timeOf, Func<TKey, TValue> valueOf,
+            Func<TValue, TValue, float, TValue> lerp, float time, TValue none)
+        {
+            if (keys.Length == 0) return none;
+            int i = 0;
+            while (i < keys.Length && timeOf(keys[i]) < time) i++;
+            if (i == 0) return valueOf(keys[0]);
+            if (i == keys.Length) return valueOf(keys[keys.Length - 1]);
+            return lerp(valueOf(keys[i - 1]), valueOf(keys[i]), Fraction(timeOf(keys[i - 1]), timeOf(keys[i]), time));
         }
 
         private static float Fraction(float t0, float t1, float t) => t1 > t0 ? (t - t0) / (t1 - t0) : 1f;
