@@ -127,6 +127,8 @@ public class GameScene
         s.Actions.MainProjectileActor = Actor("MainGun", root, new Vector3(0, -10, 0), s.BulletPrefab, s.RagePrefab, 0.25f);
         s.Actions.LeftTurretActor = Actor("LeftTurret", root, new Vector3(-5, -10, 0), s.BulletPrefab, s.RagePrefab, 0.5f);
         s.Actions.RightTurretActor = Actor("RightTurret", root, new Vector3(5, -10, 0), s.BulletPrefab, s.RagePrefab, 0.5f);
+        s.Actions.LeftTurretActor.gameObject.SetActive(false); // shown once their upgrade is bought
+        s.Actions.RightTurretActor.gameObject.SetActive(false);
         s.Weapons.TurretProjectilesWhitelist.Add(s.BulletPrefab);
 
         // The shooting ring.
@@ -231,6 +233,7 @@ public class GameScene
         s.Speed.FilledSpeed = 2f;
         s.Speed.DefaultSpeed = 1f;
         s.Speed.FillImage = Add<Image>("SpeedFill", canvas);
+        s.Speed.FillImage.fillAmount = 0f;
         var offlinePopUp = Add<OfflineProfitPopUp>("OfflineProfitPopUp", canvas);
         offlinePopUp.EarnedText = Add<Text>("Earned", offlinePopUp.transform);
         offlinePopUp.CollectText = Add<Text>("Collect", offlinePopUp.transform);

@@ -92,7 +92,7 @@ public class LegacyTests : EngineTest
         Assert.Equal(1, PlayerPrefs.GetInt("LastSessionCubes"));
         Assert.Equal(8f, PlayerPrefs.GetFloat("LastSessionCubeHP"));
 
-        row.Despawn();
+        Scene(x => row = Row(x));
         row.Spawn();
         Run(0.1f);
         last = Assert.Single(row.CurrentCubes);
@@ -103,7 +103,7 @@ public class LegacyTests : EngineTest
         EngineHost.Quit();
         Assert.Equal(20f, PlayerPrefs.GetFloat("LastSessionWhiteCube"));
 
-        Object.DestroyImmediate(WhiteCube.CurrentWhiteCube.gameObject);
+        Scene(x => row = Row(x));
         row.Spawn();
         Run(0.1f);
         Assert.Empty(row.CurrentCubes);

@@ -216,6 +216,7 @@ public class ShootingTests : EngineTest
 
         s.Coins.AddCoins(1000);
         s.LeftTurretCard.Buy();
+        EngineHost.Step(); // shown on this frame, it fires from the next
         Assert.Equal(new[] { "Bullet(Clone)" }, Flying(x => x < -0.01f));
         Assert.True(left.activeSelf);
         Assert.False(right.activeSelf);

@@ -85,10 +85,16 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The player quits: OnApplicationQuit to every live behaviour.</summary>
+        /// <summary>The player quits: OnApplicationQuit to every live behaviour, then the scene unloads: every
+        /// live behaviour is disabled and every scene object destroyed, with their messages.</summary>
         public static void Quit()
         {
             Broadcast("OnApplicationQuit", false);
+            foreach (var mb in World.behaviours.Where(World.Live).ToList()) World.Disable(mb, true);
+            foreach (var go in World.gameObjects.Where(g => g.transform.parentValue == null && !g.IsAsset).ToList())
+            {
+                World.DestroyNow(go);
+            }
         }
 
         public static void Pause(bool paused)
