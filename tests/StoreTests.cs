@@ -43,6 +43,7 @@ public class StoreTests : EngineTest
         Assert.Equal(0, s.Coins.Coins); // the video plays
         Run(1.5f);
         Assert.Equal(500, s.Coins.Coins);
+        Assert.Single(Facebook.Unity.FB.Calls, c => c.Method == "LogAppEvent"); // by RewardsManager alone
         Assert.False(popUp.gameObject.activeSelf || gift.gameObject.activeSelf);
         Assert.True(card.gameObject.activeSelf);
         Assert.Same(gun1, Gun.SelectedGun);
@@ -55,9 +56,20 @@ public class StoreTests : EngineTest
         Assert.Equal(1500, s.Coins.Coins);
         Assert.False(card.gameObject.activeSelf);
         Assert.Same(gun2, Gun.SelectedGun);
-        Object.DestroyImmediate(s.Rewards.gameObject);
+        EngineHost.Quit();
         Assert.Equal(new[] { "GunChristmasRewardKey", "GunBreakerCollection1", "GunBreakerMoney" },
             JsonUtility.FromJson<RewardsManager.RewardsManagerSession>(PlayerPrefs.GetString("rewards_session_key", "")).GivenRewards);
+
+        // The next start: the gift stays hidden and its bundle is not paid again.
+        s = Scene(x =>
+        {
+            RewardGun(x, Keys.GunChristmasRewardKey, 500, 1);
+            gift = MetaScene.Ui<GiftButton>(x);
+        });
+        Run(0.1f);
+        Assert.False(gift.gameObject.activeSelf);
+        s.Rewards.GiveReward(Keys.GunChristmasRewardKey);
+        Assert.Equal(1500, s.Coins.Coins);
     }
 
     [Theory]

@@ -60,10 +60,9 @@ namespace GunBreaker.UI
 
         private void RewardGun()
         {
-            // Grants the reward, logs its key through the Facebook integration, then hides. The
-            // grant happens before Close deactivates this object.
+            // Grants the reward (RewardsManager logs its key through the Facebook integration),
+            // then hides. The grant happens before Close deactivates this object.
             Unify.Singleton<Managers.RewardsManager>.Instance.GiveReward(this.RewardKey);
-            Singleton<GunBreaker.Managers.FBIntegrationManager>.I.LogRewardAcquiredEvent(RewardKey.ToString());
             Close();
         }
     }
