@@ -160,20 +160,25 @@ public class BlockLineTests : EngineTest
         GameScene s = Scene(x => x.Ads.TitleScreenOff = true);
         Run(0.1f);
         List<Block> line = Line(s);
-        RunUntil(() => line[1].CurrentHP < line[1].MaxHP);
+        RunUntil(() => line[1].CurrentHP < line[1].MaxHP / 2); // tinted by one hit
         string saved = Describe(Line(s));
         Assert.Equal(4, Line(s).Count);
-        EngineHost.Quit();
-        string file = Path.GetTempFileName();
-        EngineHost.SavePrefs(file);
-        EngineHost.Reset();
-        EngineHost.LoadPrefs(file);
-        File.Delete(file);
 
-        s = Scene(x => x.Ads.TitleScreenOff = true);
-        Run(0.1f);
-        Assert.Equal(saved, Describe(Line(s)));
-        Assert.StartsWith("1 7.25/10.25 RGBA(0.000, 1.000, 0.000", saved);
+        // Two restarts in a row: the restored blocks come back as they were each time.
+        for (int restart = 0; restart < 2; restart++)
+        {
+            EngineHost.Quit();
+            string file = Path.GetTempFileName();
+            EngineHost.SavePrefs(file);
+            EngineHost.Reset();
+            EngineHost.LoadPrefs(file);
+            File.Delete(file);
+
+            s = Scene(x => x.Ads.TitleScreenOff = true);
+            Run(0.1f);
+            Assert.Equal(saved, Describe(Line(s)));
+        }
+        Assert.StartsWith("1 4.25/10.25 RGBA(0.627, 1.000, 0.627", saved);
         Assert.False(PlayerPrefs.HasKey(Session));
     }
 

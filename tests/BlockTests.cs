@@ -119,6 +119,7 @@ public class BlockTests : EngineTest
 
         Assert.Equal(off == M.ObjectModifier ? 1f : 1.2f, b.transform.localScale.y, 4);
         Assert.Equal(off == M.InitialHPModifier ? 10f : 10.5f, b.InitialHP, 4);
+        Assert.Equal(b.InitialHP, b.MaxHP, 4); // a fresh block's maximum is its HP after the modifiers
         // Fury doubles the shot; the end block resists half of the extra.
         Assert.Equal(off == M.DamageModifier ? 4f : 3f, b.Damage(4), 4);
         Assert.Equal(off == M.DamageFXModifier ? 0 : 1, Count("Spark(Clone)"));

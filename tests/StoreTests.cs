@@ -118,9 +118,11 @@ public class StoreTests : EngineTest
     {
         IAPHandler handler = null;
         GunBreakerIAPPopUp popUp = null;
+        MicroIAPCard other = null;
         GameScene s = Scene(x =>
         {
             popUp = MetaScene.Ui<GunBreakerIAPPopUp>(x, false);
+            other = MetaScene.Ui<MicroIAPCard>(x);
             var micro = MetaScene.Ui<MicroIAPCard>(x);
             micro.Money = 250;
             handler = Handler(x, Button(x, "coins", micro.OnPurchaseComplete, popUp.transform), Button(x, "no_ads", p => x.Ads.DisableAds()));
@@ -133,7 +135,10 @@ public class StoreTests : EngineTest
         Assert.False(popUp.gameObject.activeSelf);
         handler.OnProcessPurchase(Paid("coins", "T1"));
         handler.OnProcessPurchase(Paid("coins", "T1"));
-        Assert.Equal(250, s.Coins.Coins);
+        other.OnPurchaseComplete(Paid("coins", "T1")); // a second card adds to the same record
+        other.OnPurchaseComplete(Paid("coins", "T3"));
+        Assert.Equal(260, s.Coins.Coins);
+        Assert.Equal("{\"Transactions\":[\"T1\",\"T3\"]}", PlayerPrefs.GetString("microiap_transactions", ""));
         var purchase = (Dictionary<string, string>)Purchases().Single().Args[1];
         Assert.Equal(new[] { "Pack coins", "USD", "0.99" }, new[] { "gb_product_name", "af_currency", "af_revenue" }.Select(k => purchase[k]));
         Assert.Contains("T1", PlayerPrefs.GetString("IAPHEvent_transactions", ""));

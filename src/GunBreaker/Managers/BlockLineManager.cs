@@ -485,10 +485,10 @@ namespace GunBreaker.Managers
                 {
                     BlockMeta meta = new BlockMeta();
                     meta.BlockType = block.IDType;
-                    // Restored blocks always keep the colour they had at exit, whatever their
-                    // colorize setting was.
+                    // Restored blocks always get back their own colour, before any damage tint,
+                    // whatever their colorize setting was; Start tints them again for their HP.
                     meta.Colorize = true;
-                    meta.BlockColor = block.Color;
+                    meta.BlockColor = block.InitialColor;
                     meta.BlockHP = block.CurrentHP;
                     meta.BlockMaxHP = block.MaxHP;
 

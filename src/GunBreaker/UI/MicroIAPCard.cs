@@ -17,7 +17,7 @@ namespace GunBreaker.UI
 
         private MicroIAPCardTransactions _transactions = new MicroIAPCardTransactions();
 
-        void Awake()
+        void LoadTransactions()
         {
             // Nothing saved yet gives an empty string, and the fresh empty list is kept.
             string jsonT = PlayerPrefs.GetString(transactionKey, string.Empty);
@@ -42,6 +42,8 @@ namespace GunBreaker.UI
 
         public void OnPurchaseComplete(Product product)
         {
+            // Read at each purchase, so every card adds to the one saved record.
+            LoadTransactions();
             // Coins are granted once per transaction ID, so a repeated callback for the same
             // purchase adds nothing. A null product or an empty ID grants nothing.
             if (product != null && !string.IsNullOrEmpty(product.transactionID) && !_transactions.Transactions.Contains(product.transactionID))

@@ -19,8 +19,8 @@ namespace GunBreaker.Gameplay.Blocks
         [Header("Block Properties")]
         public float InitialHP;
         /// <summary>
-        /// -1 means unset, and Start copies InitialHP. Set it above InitialHP to restore a damaged
-        /// block.
+        /// -1 means unset, and Start sets it to InitialHP after the InitialHP modifiers. Set it above
+        /// InitialHP to restore a damaged block.
         /// </summary>
         [HideInInspector]
         public float MaxHP = -1;
@@ -97,6 +97,14 @@ namespace GunBreaker.Gameplay.Blocks
             set { if (_baseColor != value || !_colorSampled) {
                     _baseColor = value; _meshRenderer.material.color = _baseColor; _colorSampled = true; }
             }
+        }
+
+        /// <summary>
+        /// The colour the block had before any damage tint.
+        /// </summary>
+        public Color InitialColor
+        {
+            get { return _InitialColor; }
         }
 
         public Color DamageFXColor
@@ -210,6 +218,7 @@ namespace GunBreaker.Gameplay.Blocks
                 }
 
                 _currentHP = InitialHP;
+                MaxHP = InitialHP;
             }
 
             // Restored blocks that are already below the threshold get their tint at once.
