@@ -116,14 +116,11 @@ public class GameScene
             s.BlockLine.Levels.Add(level);
         }
 
-        // The player's gun, its turrets and the gun the player equips.
-        var gunObject = Make("Gun0", root);
-        s.Gun = gunObject.AddComponent<Gun>();
-        s.Gun.GunSprite = new Sprite();
-        s.Gun.GunObject = Make("Model", gunObject.transform);
+        // The player's gun, its turrets and the guns the player equips: the first, and one reachable at level 4.
         var shield = Prefab("ForceField");
         shield.AddComponent<MeshRenderer>();
-        s.Gun.GunObject.AddComponent<ForceField>().ForceFieldPrefab = shield;
+        s.Gun = MakeGun("Gun0", 0, 0, root, shield);
+        MakeGun("Gun1", 1, 4, root, shield);
         s.Actions.MainProjectileActor = Actor("MainGun", root, new Vector3(0, -10, 0), s.BulletPrefab, s.RagePrefab, 0.25f);
         s.Actions.LeftTurretActor = Actor("LeftTurret", root, new Vector3(-5, -10, 0), s.BulletPrefab, s.RagePrefab, 0.5f);
         s.Actions.RightTurretActor = Actor("RightTurret", root, new Vector3(5, -10, 0), s.BulletPrefab, s.RagePrefab, 0.5f);
@@ -166,6 +163,10 @@ public class GameScene
         s.LevelUpPopUp.RewardIncreasePerLevel = 0.1f;
         s.LevelUpPopUp.LineSpawnDelay = 1f;
         s.LevelUpPopUp.gameObject.SetActive(false);
+        s.LevelUpPopUp.NewGunPopUp = Add<NewGunPopUp>("NewGunPopUp", canvas);
+        s.LevelUpPopUp.NewGunPopUp.GunImage = Add<Image>("GunImage", s.LevelUpPopUp.NewGunPopUp.transform);
+        s.LevelUpPopUp.NewGunPopUp.LineSpawnDelay = 1f;
+        s.LevelUpPopUp.NewGunPopUp.gameObject.SetActive(false);
         s.Levels.LevelUpButton.onPressDown.AddListener(s.LevelUpPopUp.Show);
         s.Coins.CurrentCoinsText = Add<Text>("Coins", canvas);
         s.Coins.TotalCoinsText = Add<Text>("TotalCoins", canvas);
@@ -303,6 +304,18 @@ public class GameScene
         block.DestroyParticlesPrefab = particles;
         block.MovementEase = AnimationCurve.EaseInOut(0, 0, 1, 1);
         return go;
+    }
+
+    /// <summary>A gun with its model, which carries the force field that fury raises.</summary>
+    static Gun MakeGun(string name, int id, int unlockLevel, Transform parent, GameObject shield)
+    {
+        var gun = Make(name, parent).AddComponent<Gun>();
+        gun.ID = id;
+        gun.UnlockLevel = unlockLevel;
+        gun.GunSprite = new Sprite();
+        gun.GunObject = Make("Model", gun.transform);
+        gun.GunObject.AddComponent<ForceField>().ForceFieldPrefab = shield;
+        return gun;
     }
 
     static GBProjectileActor Actor(string name, Transform parent, Vector3 position, GBExplodingProjectile shot, GBExplodingProjectile rage, float cooldown)

@@ -22,6 +22,7 @@ public static class Program
         string save = Path.Combine(AppContext.BaseDirectory, "save.prefs.json");
         EngineHost.LoadPrefs(save);
         GameScene scene = GameScene.Build().Load();
+        scene.Weapons.OnGunSelected += (weapons, gun) => Console.WriteLine("equipped " + gun.name);
         var exploded = new HashSet<Object>();
 
         for (int second = 1; second <= Seconds; second++)
@@ -55,13 +56,14 @@ public static class Program
     }
 
     /// <summary>What a player does at this moment: taps the title, the ring, the buttons that show up and the
-    /// pop-ups' collect buttons, and buys upgrades when the coins allow.</summary>
+    /// pop-ups' collect buttons, equips a new gun when offered, and buys upgrades when the coins allow.</summary>
     static void Play(GameScene scene, int second)
     {
         if (scene.Ads.PreloadingTapToPlay.gameObject.activeInHierarchy) scene.Ads.TitleScreenTapped();
         if (second % 2 == 0) scene.Actions.TriggerArea.onClick.Invoke();
         foreach (var text in Object.FindObjectsOfType<AnimatedText>()) text.gameObject.SendMessage("DoOnAnimationEnd");
 
+        if (scene.LevelUpPopUp.NewGunPopUp.gameObject.activeSelf) scene.LevelUpPopUp.NewGunPopUp.Equip();
         if (scene.LevelUpPopUp.gameObject.activeSelf) scene.LevelUpPopUp.Collect(false);
         else if (scene.Levels.CurrentExperieance >= scene.Levels.RequiredExperience()) scene.Levels.LevelUpButton.OnPointerDown(new PointerEventData());
         if (scene.PowerUps.PowerUpPopUp.gameObject.activeSelf) scene.PowerUps.PowerUpPopUp.GetComponent<PowerUpPopUp>().Collect(false);
@@ -75,7 +77,7 @@ public static class Program
 
     static void Print(GameScene scene, int second)
     {
-        var popUps = new[] { scene.LevelUpPopUp.gameObject, scene.PowerUps.PowerUpPopUp.gameObject, scene.PowerUps.CoinsBurstPopUp.gameObject,
+        var popUps = new[] { scene.LevelUpPopUp.gameObject, scene.LevelUpPopUp.NewGunPopUp.gameObject, scene.PowerUps.PowerUpPopUp.gameObject, scene.PowerUps.CoinsBurstPopUp.gameObject,
             scene.Offline.OfflineProfitPopUp.gameObject, scene.PowerUps.FuryPowerUpButton.gameObject, scene.PowerUps.MoneyPowerUpButton.gameObject };
         string open = string.Join(", ", popUps.Where(p => p.activeSelf).Select(p => p.name));
         Console.WriteLine(string.Format("{0,3}s  level {1}  {2}  coins {3}  blocks {4}  damage {5}{6}{7}", second,

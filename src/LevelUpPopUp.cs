@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -113,11 +114,16 @@ public class LevelUpPopUp : MonoBehaviour
     public void AddCoins(int multiplier)
     {      
         // Grants earned as computed in Show, then hides, levels up and spawns the next line after
-        // LineSpawnDelay. LevelUp comes after the grant.
+        // LineSpawnDelay. LevelUp comes after the grant. A gun that becomes reachable at the new
+        // level (UnlockLevel - 1, as GunPanel counts) is offered first; its pop-up spawns the line.
         Singleton<CoinsManager>.I.AddCoins(earned * multiplier);
 
         gameObject.SetActive(false);
         Singleton<LevelsManager>.I.LevelUp();
-        Singleton<LevelsManager>.I.SpawnNextLine(false, LineSpawnDelay);
+        Gun newGun = NewGunPopUp ? FindObjectsOfType<Gun>().FirstOrDefault(g => g.UnlockLevel - 1 == Singleton<LevelsManager>.I.CurrentLevel) : null;
+        if (newGun)
+            NewGunPopUp.Show(newGun);
+        else
+            Singleton<LevelsManager>.I.SpawnNextLine(false, LineSpawnDelay);
     }
 }

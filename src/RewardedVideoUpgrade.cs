@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// An upgrade earned by watching a rewarded video. After the video its Effect applies to its Type
-/// for Duration real seconds; otherwise the type's effect is 1.
+/// for Duration real seconds; otherwise the type's effect is 1. SkipLevel levels up once and
+/// MegaFury turns fury on for Duration.
 /// </summary>
 public class RewardedVideoUpgrade : MonoBehaviour
 {
@@ -60,5 +61,11 @@ public class RewardedVideoUpgrade : MonoBehaviour
         yield return new WaitUntil(() => Singleton<AdManager>.I.WasRewardedVideoFinished());
 
         endTime = Time.unscaledTime + Duration;
+
+        // DoubleCoins is read through GetEffect; the other types act once, now.
+        if (Type == RewardedUpgradeType.SkipLevel)
+            Singleton<LevelsManager>.I.LevelUp();
+        else if (Type == RewardedUpgradeType.MegaFury)
+            Singleton<PowerUpManager>.I.FuryPowerUpOn(Duration);
     }
 }

@@ -42,12 +42,13 @@ public class Upgrade : MonoBehaviour
     }
 
     /// <summary>
-    /// StartPrice × (1 + PriceIncreasePerLevel)^(level - 1). For example, 100 and 0.5 give 225 at
-    /// level 3.
+    /// StartPrice × (1 + PriceIncreasePerLevel)^(level - 1) in whole coins, rounded up, so the label
+    /// and the charge agree. For example, 100 and 0.5 give 225 at level 3, and 50 and 0.5 give 113
+    /// at level 3.
     /// </summary>
     double Price
     {
-        get { return StartPrice * Mathf.Pow(1 + PriceIncreasePerLevel, currentLevel - 1); }
+        get { return System.Math.Ceiling(StartPrice * Mathf.Pow(1 + PriceIncreasePerLevel, currentLevel - 1)); }
     }
 
     string LevelKey

@@ -199,11 +199,14 @@ public class BlockTests : EngineTest
         Run(0.3f);
         Assert.Equal(Color.green, b.Color);
 
-        s.Cameras.ManageTapHand(b.transform);
+        // The tap hint follows the sphere until its destroy; the next sphere shows none.
+        Assert.Equal(s.Cameras.ThirdPersonCamera.GetComponent<Camera>().WorldToScreenPoint(b.transform.position), s.Cameras.TapHandWhiteCube.position);
+        Assert.True(s.Cameras.TapHandWhiteCube.gameObject.activeSelf);
         b.Damage(4);
         Assert.True(b != null);
         Run(0.2f);
         Assert.True(b == null);
+        Spawn(p);
         Assert.False(s.Cameras.TapHandWhiteCube.gameObject.activeSelf);
         Assert.Contains(GameAnalytics.Calls, c => c.Method == "NewProgressionEvent" && c.Args.SequenceEqual(new object[] { GAProgressionStatus.Complete, "game", s.Coins.Coins.ToString() }));
     }

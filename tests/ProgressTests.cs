@@ -45,7 +45,7 @@ public class ProgressTests : EngineTest
     }
 
     [Fact]
-    public void LevelUpRewardTripledAfterRewardedVideoThenNextLevel()
+    public void LevelUpRewardTripledAfterRewardedVideoThenTheNewGunThenNextLevel()
     {
         int all = 0;
         PlayerPrefs.SetInt("CurrentLevel", 2);
@@ -69,6 +69,14 @@ public class ProgressTests : EngineTest
         Assert.False(s.LevelUpPopUp.gameObject.activeSelf);
         Assert.Equal("4", s.Levels.CurrentLevelText.text);
         Assert.Equal(0, s.BlockLine.CurrentLineBlocksCount);
+
+        // Gun1 is reachable at level 4: its pop-up comes before the next line.
+        NewGunPopUp newGun = s.LevelUpPopUp.NewGunPopUp;
+        Assert.True(newGun.gameObject.activeSelf);
+        Run(1.1f);
+        Assert.Equal(0, s.BlockLine.CurrentLineBlocksCount);
+        newGun.Equip();
+        Assert.Equal("Gun1", Gun.SelectedGun.name);
         Run(1.1f);
         Assert.Equal(6, s.BlockLine.CurrentAliveBlocks.Count);
     }

@@ -26,18 +26,20 @@ public class UpgradeTests : EngineTest
     }
 
     [Fact]
-    public void BuyNeedsThePriceInCoins()
+    public void BuyNeedsThePriceInWholeCoins()
     {
-        PlayerPrefs.SetString("Coins", "49");
+        PlayerPrefs.SetString("Coins", "112");
+        PlayerPrefs.SetInt("UpgradePower", 3);
         GameScene s = Scene();
         Run(0.1f);
+        Assert.Equal("113", s.PowerCard.PriceText.text); // 50 x 1.5 x 1.5 = 112.5, rounded up
         s.PowerCard.Buy();
-        Assert.Equal(("49", "1"), (s.Coins.TotalCoinsText.text, s.PowerCard.LevelText.text));
-        Assert.False(PlayerPrefs.HasKey("UpgradePower"));
+        Assert.Equal(("112", "3"), (s.Coins.TotalCoinsText.text, s.PowerCard.LevelText.text));
 
         Fragment(s);
         s.PowerCard.Buy();
-        Assert.Equal(("0", "2"), (s.Coins.TotalCoinsText.text, s.PowerCard.LevelText.text));
+        Assert.Equal(("0", "4"), (s.Coins.TotalCoinsText.text, s.PowerCard.LevelText.text));
+        Assert.Equal(4, PlayerPrefs.GetInt("UpgradePower"));
     }
 
     [Fact]
@@ -70,12 +72,7 @@ public class UpgradeTests : EngineTest
     public void DoubleCoinsTakesEffectAfterTheRewardedVideo()
     {
         RewardedVideoUpgrade reward = null;
-        GameScene s = Scene(x =>
-        {
-            reward = Child(x.Root, "DoubleCoins").AddComponent<RewardedVideoUpgrade>();
-            reward.Type = RewardedUpgradeType.DoubleCoins;
-            reward.Duration = 30f;
-        });
+        GameScene s = Scene(x => reward = Rewarded(x, RewardedUpgradeType.DoubleCoins, 30f));
         Run(0.1f);
         reward.Watch();
         Run(1f);
@@ -92,10 +89,41 @@ public class UpgradeTests : EngineTest
         Assert.Equal("4", s.Coins.TotalCoinsText.text);
     }
 
+    [Fact]
+    public void RewardedSkipLevelLevelsUpAndMegaFuryTurnsFuryOnForItsDuration()
+    {
+        RewardedVideoUpgrade skip = null, fury = null;
+        GameScene s = Scene(x =>
+        {
+            skip = Rewarded(x, RewardedUpgradeType.SkipLevel, 0f);
+            fury = Rewarded(x, RewardedUpgradeType.MegaFury, 10f);
+        });
+        Run(0.1f);
+        skip.Watch();
+        Run(2.5f);
+        Assert.Equal("2", s.Levels.CurrentLevelText.text);
+        Assert.False(s.PowerUps.furyPowerUpOn);
+
+        fury.Watch();
+        Run(2.5f);
+        Assert.True(s.PowerUps.furyPowerUpOn);
+        Run(10f);
+        Assert.False(s.PowerUps.furyPowerUpOn);
+        Assert.Equal("2", s.Levels.CurrentLevelText.text);
+    }
+
     /// <summary>One block fragment hits something: it pays the fragment rate plus the Coins upgrade.</summary>
     static void Fragment(GameScene s)
     {
         Object.Instantiate(s.BulletPrefab.ExplosionPrefab).gameObject.SendMessage("OnParticleCollision", s.Root);
+    }
+
+    static RewardedVideoUpgrade Rewarded(GameScene s, RewardedUpgradeType type, float duration)
+    {
+        var reward = Child(s.Root, type.ToString()).AddComponent<RewardedVideoUpgrade>();
+        reward.Type = type;
+        reward.Duration = duration;
+        return reward;
     }
 
     internal static GameObject Child(GameObject parent, string name)

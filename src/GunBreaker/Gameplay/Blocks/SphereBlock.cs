@@ -48,7 +48,10 @@ namespace GunBreaker.Gameplay.Blocks
 
         void Update()
         {
-
+            // The tap hint follows the sphere until its first destroy clears the key; a first run
+            // has no key, so the hint shows.
+            if (PlayerPrefs.GetInt("ShowTapHandWhiteCube", 1) != 0)
+                CameraManager.I.ManageTapHand(transform);
         }
 
         protected override void ProcessBlockDestroy()
