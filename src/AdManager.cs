@@ -43,6 +43,12 @@ public class AdManager : Singleton<AdManager>
 
 
 
+    [Header("Seconds to wait for a rewarded video before giving up")]
+
+    public float RewardedVideoWaitTime = 10f;
+
+
+
     [Header("Skip ad countdown")]
 
     public float SkipAdCountDownTimer;
@@ -154,6 +160,8 @@ public class AdManager : Singleton<AdManager>
 
 
     private bool wasRewardedVideoFinished;
+
+    private bool wasRewardedVideoRewarded;
 
     private bool wasInterstitialVideoFinished;
 
@@ -300,6 +308,8 @@ public class AdManager : Singleton<AdManager>
 
         IronSourceEvents.onRewardedVideoAdClosedEvent += OnRewardedVideoFinished;
 
+        IronSourceEvents.onRewardedVideoAdRewardedEvent += OnRewardedVideoRewarded;
+
         IronSourceEvents.onInterstitialAdClosedEvent += OnInterstitialClosed;
 
         IronSourceEvents.onBannerAdLoadedEvent += OnBannerLoaded;
@@ -433,6 +443,24 @@ public class AdManager : Singleton<AdManager>
 
 
 
+    /// <summary>
+
+    /// Waits until a rewarded video can be shown, or until RewardedVideoWaitTime real seconds have passed
+
+    /// </summary>
+
+    public System.Collections.IEnumerator WaitForRewardedVideo()
+
+    {
+
+        float giveUpTime = Time.unscaledTime + RewardedVideoWaitTime;
+
+        yield return new WaitUntil(() => CanShowRewardedVideo() || Time.unscaledTime >= giveUpTime);
+
+    }
+
+
+
     public void ShowRewardedVideo()
 
     {
@@ -478,6 +506,8 @@ public class AdManager : Singleton<AdManager>
 
 
         wasRewardedVideoFinished = false;
+
+        wasRewardedVideoRewarded = false;
 
 
 
@@ -632,12 +662,19 @@ public class AdManager : Singleton<AdManager>
         }
     }
 
+    private void OnRewardedVideoRewarded(IronSourcePlacement placement)
+    {
+        Singleton<AdManager>.I.wasRewardedVideoRewarded = true;
+    }
+
     private void OnRewardedVideoFinished()
     {
         Debug.Log("Rewarded finished");
         // The closed callback restores the time scale saved when the ad was shown; if two ads
         // overlap, the second show overwrites the saved value with 0 and the game stays frozen.
-        Singleton<AdManager>.I.wasRewardedVideoFinished = true;
+        // The video counts as finished, and listeners are told, only when it was watched to its
+        // reward; one closed before then grants nothing.
+        Singleton<AdManager>.I.wasRewardedVideoFinished = Singleton<AdManager>.I.wasRewardedVideoRewarded;
 
         // Marks the close moment from which the skip countdown is measured.
         Singleton<AdManager>.I.adShownTime = Time.unscaledTime;
@@ -654,7 +691,7 @@ public class AdManager : Singleton<AdManager>
 
 
 
-        if (OnRewardedVideoShown != null)
+        if (Singleton<AdManager>.I.wasRewardedVideoFinished && OnRewardedVideoShown != null)
 
         {
 

@@ -25,11 +25,13 @@ public class AppsFlyerManager : Singleton<AppsFlyerManager>
 
             AppsFlyer.setAppsFlyerKey(AppsFlyersKey);
 
-            // Init only runs when a package name is also given; the iOS app ID is not used here.
-            if (!string.IsNullOrEmpty(AndroidPackageName))
+            // Init only runs when the platform's app ID is also given: the iOS app ID on an
+            // iPhone, the Android package name elsewhere.
+            string appID = Application.platform == RuntimePlatform.IPhonePlayer ? iOSAppID : AndroidPackageName;
+            if (!string.IsNullOrEmpty(appID))
             {
 
-                AppsFlyer.setAppID(AndroidPackageName);
+                AppsFlyer.setAppID(appID);
 
                 AppsFlyer.init(AppsFlyersKey, "AppsFlyerTrackerCallbacks");
 

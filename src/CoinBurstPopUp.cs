@@ -63,8 +63,9 @@ public class CoinBurstPopUp:MonoBehaviour
     private System.Collections.IEnumerator ShowRewardedAdThenStartBonus()
     {
         MNP.ShowPreloader("", "");
-        yield return new WaitUntil(() => Singleton<AdManager>.I.CanShowRewardedVideo());
+        yield return StartCoroutine(Singleton<AdManager>.I.WaitForRewardedVideo());
         MNP.HidePreloader();
+        if (!Singleton<AdManager>.I.CanShowRewardedVideo()) yield break;
         Singleton<AdManager>.I.ShowRewardedVideo();
         // The duration is read when the ad starts, not when the pop-up was shown.
         StartCoroutine(WaitForRewardedVideoIsFinished(PowerUpManager.I.MoneyDuration2 + Upgrade.GetEffect(UpgradeType.MoneyDurationPowerUp)));

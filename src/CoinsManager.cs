@@ -15,8 +15,8 @@ public class CoinsManager : Singleton<CoinsManager>
     private void Start()
     {
         // PlayerPrefs has no double type, so the balance is stored as a string. It is read here
-        // and written on quit with the current culture.
-        Coins = double.Parse(PlayerPrefs.GetString("Coins", "0"));
+        // and written on quit with the invariant culture, whatever the device's culture.
+        Coins = double.Parse(PlayerPrefs.GetString("Coins", "0"), CultureInfo.InvariantCulture);
         millionReached = PlayerPrefs.GetInt("CoinsMillionReached", 0) == 1;
         UpdateUI();
     }
@@ -65,6 +65,6 @@ public class CoinsManager : Singleton<CoinsManager>
 
     private void OnApplicationQuit()
     {
-        PlayerPrefs.SetString("Coins", Coins.ToString());
+        PlayerPrefs.SetString("Coins", Coins.ToString(CultureInfo.InvariantCulture));
     }
 }

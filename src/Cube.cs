@@ -33,8 +33,9 @@ public class Cube : MonoBehaviour
     
     void Start()
     {
-        // The first cube whose Start runs takes the saved HP and deletes the key, so the other
-        // cubes use startHP.
+        // startHP is the HP the cube was built with. The first cube whose Start runs takes the
+        // saved HP and deletes the key, so the other cubes use startHP.
+        startHP = HP;
         if (PlayerPrefs.HasKey("LastSessionCubeHP"))
         {
             HP = (double)PlayerPrefs.GetFloat("LastSessionCubeHP");
@@ -46,6 +47,7 @@ public class Cube : MonoBehaviour
         }
 
         renderer = GetComponent<MeshRenderer>();
+        startColor = renderer.material.color;
         
         if (HP < startHP * WhitePercentRemaining)
             UpdateWhitePercentColor();

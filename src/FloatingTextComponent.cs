@@ -83,6 +83,10 @@ public class FloatingTextComponent : MonoBehaviour
             iconTransform.sizeDelta = sct._iconSize;
             icon.sprite = sct._Icon;
         }
+        else
+        {
+            icon.enabled = false;
+        }
 
         fontSize = sct._fontSize;
         // amount is the target font size: size 20 with increase 10 grows toward 30.
@@ -132,12 +136,13 @@ public class FloatingTextComponent : MonoBehaviour
             icon.color = tempColor;
 
             // This uses last frame's projected position, where negative z means the point is
-            // behind the camera.
+            // behind the camera. The text and icon are hidden then, not the object, so this
+            // coroutine runs on to its end and reset.
             bool isInView = rectTransform.position.z < 0;
 
-            gameObject.SetActive(!isInView);
+            if (isInView) icon.color = Color.clear;
 
-            transform.position = (onScreen == false ? Camera.main.WorldToScreenPoint(startPosition) : startPosition);
+            transform.position = (onScreen == false ? cam.WorldToScreenPoint(startPosition) : startPosition);
 
             // Curve values scale the offset: direction (0,50) at 0.5 moves the icon 25 up.
             var x = Mathf.Lerp(0f, animationDirection.x, curveTimerX);
@@ -145,7 +150,7 @@ public class FloatingTextComponent : MonoBehaviour
 
             icon.rectTransform.localPosition = new Vector3(x, y ,0);
 
-            text.enabled = true;
+            text.enabled = !isInView;
             timer += Time.deltaTime;
             yield return null;
         }

@@ -12,9 +12,9 @@ public class IphoneXHandler : MonoBehaviour
     {
         DeviceIsIPhoneX = false;
 
-        // The check runs only in the editor and compares exact screen sizes. Everywhere else the
-        // flag stays false.
-        if (Application.isEditor)
+        // The check runs in the editor and on iPhones and compares exact screen sizes. Everywhere
+        // else the flag stays false.
+        if (Application.isEditor || Application.platform == RuntimePlatform.IPhonePlayer)
         {
             DeviceIsIPhoneX =
                 Screen.width == 1125 && Screen.height == 2436 ||

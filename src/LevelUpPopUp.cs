@@ -81,8 +81,9 @@ public class LevelUpPopUp : MonoBehaviour
     private System.Collections.IEnumerator ShowRewardedAdThenAddCoins()
     {
         MNP.ShowPreloader("", "");
-        yield return new WaitUntil(() => Singleton<AdManager>.I.CanShowRewardedVideo());
+        yield return StartCoroutine(Singleton<AdManager>.I.WaitForRewardedVideo());
         MNP.HidePreloader();
+        if (!Singleton<AdManager>.I.CanShowRewardedVideo()) yield break;
         Singleton<AdManager>.I.ShowRewardedVideo();
         StartCoroutine(WaitForRewardedVideoIsFinished(3));
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class OfflineManager : Singleton<OfflineManager>
@@ -30,13 +31,13 @@ public class OfflineManager : Singleton<OfflineManager>
 
         if (focus)
         {
-            // The key holds the UTC time the app was left, as an OLE Automation date string. Empty
-            // means no absence is pending.
+            // The key holds the UTC time the app was left, as an OLE Automation date string written
+            // with the invariant culture. Empty means no absence is pending.
             string lastPlayedDateStr = PlayerPrefs.GetString("OfflineTime", string.Empty);
             bool isReset = true;
             if (lastPlayedDateStr != string.Empty)
             {
-                if (double.TryParse(lastPlayedDateStr, out double lastPlayedDateOA))
+                if (double.TryParse(lastPlayedDateStr, NumberStyles.Float, CultureInfo.InvariantCulture, out double lastPlayedDateOA))
                 {
                     DateTime lastPlayedDate = DateTime.FromOADate(lastPlayedDateOA);
                     TimeSpan dif = DateTime.UtcNow - lastPlayedDate;
@@ -54,12 +55,14 @@ public class OfflineManager : Singleton<OfflineManager>
                     }
 
                     // Level index 0 still counts as 1.
-                    offlineProfit = offlintMilt * Mathf.Clamp(LevelsManager.I.CurrentLevel + 1, 1, int.MaxValue);
+                    double profit = offlintMilt * Mathf.Clamp(LevelsManager.I.CurrentLevel + 1, 1, int.MaxValue);
 
                     // No popup for absences up to MinOfflineSeconds, even though the stored time
-                    // is cleared below.
-                    if (offlineProfit > 0 && difInSeconds > MinOfflineSeconds)
+                    // is cleared below. The profit to collect changes only with a popup, so a short
+                    // pause, such as the x3 collect's video, keeps the one shown.
+                    if (profit > 0 && difInSeconds > MinOfflineSeconds)
                     {
+                        offlineProfit = profit;
                         OfflineProfitPopUp.Show(offlineProfit);
                     }
                 }
@@ -74,7 +77,7 @@ public class OfflineManager : Singleton<OfflineManager>
         }
         else
         {
-            PlayerPrefs.SetString("OfflineTime", DateTime.UtcNow.ToOADate().ToString());
+            PlayerPrefs.SetString("OfflineTime", DateTime.UtcNow.ToOADate().ToString(CultureInfo.InvariantCulture));
         }
     }
 

@@ -55,8 +55,9 @@ public class OfflineProfitPopUp : MonoBehaviour
     private System.Collections.IEnumerator ShowAdThenCollectProfit()
     {
         MNP.ShowPreloader("","");
-        yield return new WaitUntil(() => Singleton<AdManager>.I.CanShowRewardedVideo());
+        yield return StartCoroutine(Singleton<AdManager>.I.WaitForRewardedVideo());
         MNP.HidePreloader();
+        if (!Singleton<AdManager>.I.CanShowRewardedVideo()) yield break;
         Singleton<AdManager>.I.ShowRewardedVideo();
         StartCoroutine(WaitForVideoIsFinished(3));
     }

@@ -7,6 +7,10 @@ public class PlayerMovement : MonoBehaviour
     private float h;
     private Vector3 moveDir;
     private float xRot;
+    /// <summary>
+    /// Mouse X gathered over the frames since the last physics step.
+    /// </summary>
+    private float mouseX;
 
     [SerializeField] private float speed = 5f;
     [SerializeField] private float rotSpeed = 5f;
@@ -45,11 +49,15 @@ public class PlayerMovement : MonoBehaviour
     {
         v = Input.GetAxis("Vertical");
         h = Input.GetAxis("Horizontal");
+        // Mouse X is this frame's delta, so each frame's is added once, however many physics steps
+        // the frame holds.
+        mouseX += Input.GetAxis("Mouse X");
     }
 
     private void PlayerRotation()
     {
-        xRot += Input.GetAxis("Mouse X") * rotSpeed;
+        xRot += mouseX * rotSpeed;
+        mouseX = 0f;
 
         Quaternion yRotation = Quaternion.Euler(0f, xRot, 0f);
 

@@ -201,10 +201,10 @@ public void FuryButtonWasTapped(){
 
         furyPowerUpStartTime = Time.unscaledTime;
 
-		// Passes true, but isFuryButtonScheduled was just set by the scheduling above, so this
-		// call hides the button without rescheduling.
+		// Passes false: the scheduling above has queued the next button, of either type, so this
+		// call only hides the button.
 		if(furyButtonOn){
-			FuryPowerUpButtonOff(true);
+			FuryPowerUpButtonOff(false);
 		}
 		FuryPowerUpIndicaror.gameObject.SetActive(true);
 
@@ -286,10 +286,10 @@ public void FuryButtonWasTapped(){
 		furyLastTimeScheduler = FuryPowerUpButtonOn(time);
 		StartCoroutine(furyLastTimeScheduler);
 
-		// The coroutine is always created but only started while fewer than TapHandCount hints
-		// have been shown; the count is also written to PlayerPrefs.
-		tapHandLastTimeScheduler = LaunchTapHand(time, FuryPowerUpButton.transform);
+		// The coroutine is created and started only while fewer than TapHandCount hints have been
+		// shown, so the one held is the last started; the count is also written to PlayerPrefs.
 		if(currentTapHand < TapHandCount){
+			tapHandLastTimeScheduler = LaunchTapHand(time, FuryPowerUpButton.transform);
 			StartCoroutine(tapHandLastTimeScheduler);
 			tapHandScheduled = true;
             currentTapHand++;
@@ -402,8 +402,9 @@ public void FuryButtonWasTapped(){
 		MoneyPowerUpDuration = duration;
         moneyPowerUpStartTime = Time.unscaledTime;
 
+		// Passes false, as in FuryPowerUpOn: the next button is already queued above.
 		if(moneyButtonOn){
-			MoneyPowerUpButtonOff(true);
+			MoneyPowerUpButtonOff(false);
 		}
 		
 		MoneyPowerUpIndicaror.gameObject.SetActive(true);
@@ -431,8 +432,8 @@ public void FuryButtonWasTapped(){
 		moneyLastTimeScheduler = MoneyPowerUpButtonOn(time);
 		StartCoroutine(moneyLastTimeScheduler);
 
-		tapHandLastTimeScheduler = LaunchTapHand(time,MoneyPowerUpButton.transform);
 		if(currentTapHand < TapHandCount){
+			tapHandLastTimeScheduler = LaunchTapHand(time,MoneyPowerUpButton.transform);
 			StartCoroutine(tapHandLastTimeScheduler);
 			tapHandScheduled = true;
             currentTapHand++;

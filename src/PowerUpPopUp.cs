@@ -48,8 +48,9 @@ public class PowerUpPopUp : MonoBehaviour
     private IEnumerator ShowRewardedAdThenLaunchFury()
     {
         MNP.ShowPreloader("", "");
-        yield return new WaitUntil(() => Singleton<AdManager>.I.CanShowRewardedVideo());
+        yield return StartCoroutine(Singleton<AdManager>.I.WaitForRewardedVideo());
         MNP.HidePreloader();
+        if (!Singleton<AdManager>.I.CanShowRewardedVideo()) yield break;
         Singleton<AdManager>.I.ShowRewardedVideo();
         yield return new WaitUntil(() => Singleton<AdManager>.I.WasRewardedVideoFinished());
 

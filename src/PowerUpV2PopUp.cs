@@ -67,8 +67,9 @@ public class PowerUpV2PopUp : MonoBehaviour
     private System.Collections.IEnumerator ShowRewardedAdThenStartBonus()
     {
         MNP.ShowPreloader("", "");
-        yield return new WaitUntil(() => Singleton<AdManager>.I.CanShowRewardedVideo());
+        yield return StartCoroutine(Singleton<AdManager>.I.WaitForRewardedVideo());
         MNP.HidePreloader();
+        if (!Singleton<AdManager>.I.CanShowRewardedVideo()) yield break;
         Singleton<AdManager>.I.ShowRewardedVideo();
         StartCoroutine(WaitForRewardedVideoIsFinished(PowerUpManager.I.ExtraFuryMaxRefillFactor));
     }

@@ -55,10 +55,14 @@ public class RewardedVideoUpgrade : MonoBehaviour
     IEnumerator ShowRewardedAdThenTurnOn()
     {
         MNP.ShowPreloader("", "");
-        yield return new WaitUntil(() => Singleton<AdManager>.I.CanShowRewardedVideo());
+        yield return StartCoroutine(Singleton<AdManager>.I.WaitForRewardedVideo());
         MNP.HidePreloader();
+        if (!Singleton<AdManager>.I.CanShowRewardedVideo()) yield break;
         Singleton<AdManager>.I.ShowRewardedVideo();
-        yield return new WaitUntil(() => Singleton<AdManager>.I.WasRewardedVideoFinished());
+        // Waits for the video to close, so one closed before its reward leaves no wait behind
+        // that a later video, watched for something else, would end.
+        yield return new WaitUntil(() => !Singleton<AdManager>.I.AdPlaying);
+        if (!Singleton<AdManager>.I.WasRewardedVideoFinished()) yield break;
 
         endTime = Time.unscaledTime + Duration;
 

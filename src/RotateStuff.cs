@@ -12,6 +12,14 @@ public class RotateStuff : MonoBehaviour
         StartCoroutine(RotateMe());
     }
 
+    /// <summary>
+    /// Disabling stops the spin; OnEnable starts it again, so only one runs.
+    /// </summary>
+    void OnDisable()
+    {
+        StopAllCoroutines();
+    }
+
     private IEnumerator RotateMe()
     {
         while (true)

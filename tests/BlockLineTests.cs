@@ -59,6 +59,7 @@ public class BlockLineTests : EngineTest
             x.Ads.TitleScreenOff = true;
             x.BlockLine.BlockPoolLevelAdditionMode = mode;
             x.BlockLine.Levels[0].BlocksToAddToPool.Add(Entry(3, 1));
+            x.BlockLine.Levels[0].BlocksToAddToPool.Add(Entry(6, 3, rate: 0)); // never drawn
             x.BlockLine.Levels[1].BlocksToAddToPool.Add(Entry(4, 2));
             x.BlockLine.Levels[2].BlocksToAddToPool.Add(Entry(5, 3));
         });
@@ -208,9 +209,10 @@ public class BlockLineTests : EngineTest
         Assert.True(done());
     }
 
-    /// <summary>A pool entry for a grey block prefab of the given type.</summary>
+    /// <summary>A pool entry for a grey block prefab of the given type. Its default rate is far above the normal
+    /// block's 1, so it takes the line's slots first, up to its cap.</summary>
     static BlockLineManager.BlockCreationMeta Entry(int id, int cap, bool colorize = false,
-        BlockLineManager.ColorizeMethod method = BlockLineManager.ColorizeMethod.AUTO)
+        BlockLineManager.ColorizeMethod method = BlockLineManager.ColorizeMethod.AUTO, float rate = 1e6f)
     {
         var go = new GameObject("Block" + id);
         EngineHost.MarkPrefab(go);
@@ -220,7 +222,7 @@ public class BlockLineTests : EngineTest
         block.InitialHP = 10f;
         return new BlockLineManager.BlockCreationMeta
         {
-            BlockPrefab = go, MaxBlocksPerLine = cap, Colorize = colorize, ColorizeMethod = method, ColorToApply = Magenta,
+            BlockPrefab = go, MaxBlocksPerLine = cap, Colorize = colorize, ColorizeMethod = method, ColorToApply = Magenta, CreationRate = rate,
         };
     }
 }

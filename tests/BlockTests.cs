@@ -233,6 +233,11 @@ public class BlockTests : EngineTest
 
         b.Damage(100);
         Assert.True(pivot == null);
+
+        GameObject auto = BlockPrefab<Block>("AutoScaled", s); // no entries: grows by level up to AutoMaxScale (3)
+        auto.AddComponent<BlockScaler>().AutoScaleIncreasePerLevel = new Vector3(0.5f, 2f, 0.5f);
+        auto.GetComponent<Block>().Modifiers.Add(auto.GetComponent<BlockScaler>());
+        Assert.Equal(new Vector3(2, 3, 2), Spawn(auto).transform.localScale);
     }
 
     [Fact]

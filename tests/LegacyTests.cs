@@ -43,6 +43,9 @@ public class LegacyTests : EngineTest
         cube.MovementSpeed = 2f;
         cube.MovementDelay = 0.5f;
         cube.MovementEase = AnimationCurve.EaseInOut(0, 0, 1, 1);
+        cube.HP = 100;
+        cube.WhitePercentRemaining = 0.5f;
+        cube.GetComponent<MeshRenderer>().material.color = Color.green;
         var row = new GameObject("CubeSpawner").AddComponent<CubeSpawner>();
         row.transform.SetParent(s.Root.transform);
         row.CubePrefab = cube.gameObject;
@@ -61,6 +64,8 @@ public class LegacyTests : EngineTest
         Assert.Equal(13.5f, row.CurrentCubes[9].transform.localPosition.x, 3);
 
         Cube front = row.CurrentCubes[0], second = row.CurrentCubes[1];
+        front.Damage(60); // 40 of 100 left: a fifth of the way from its green to white
+        Assert.Equal(0.2f, front.GetComponent<MeshRenderer>().material.color.r, 3);
         Assert.Equal(0.0, second.Damage(1e6));
         Assert.True(second != null);
         front.Damage(1e6);
@@ -176,12 +181,14 @@ public class LegacyTests : EngineTest
         });
         var walker = On<PlayerMovement>(w => w.gameObject.AddComponent<Rigidbody>());
 
-        // One fixed step per frame; input read in a frame's Update moves the next one, 5 units/s.
+        // One fixed step per 0.02 s frame; input read in a frame's Update moves the next one, 5 units/s.
+        // The mouse turns in a short frame with no fixed step of its own, and counts once.
         EngineHost.SetAxis("Vertical", 1);
         for (int i = 0; i < 11; i++) EngineHost.Step(0.02f);
         EngineHost.SetAxis("Mouse X", 18);
-        EngineHost.Step(0.02f);
+        EngineHost.Step(0.01f);
         EngineHost.SetAxis("Mouse X", 0);
+        EngineHost.Step(0.02f);
         EngineHost.Step(0.02f);
         Assert.Equal(90f, walker.transform.eulerAngles.y, 2);
         Assert.Equal(0.2f, walker.transform.position.x, 3);

@@ -56,6 +56,13 @@ public class MetaTests : EngineTest
         EngineHost.Focus(true);
         Assert.True(popUp.gameObject.activeSelf);
         popUp.Collect(true);
+        Run(0.5f);
+        IronSource.Agent.CloseEarly(); // closed before its end: no reward, the pop-up stays
+        Run(0.5f);
+        Assert.True(popUp.gameObject.activeSelf);
+        popUp.Collect(true);
+        EngineHost.Pause(true); // the video pauses the app for under a minute
+        EngineHost.Pause(false);
         Run(1f);
         Assert.Equal(4, s.Coins.Coins); // the video plays
         Run(1.5f);
@@ -203,15 +210,18 @@ public class MetaTests : EngineTest
     }
 
     [Theory]
-    [InlineData("DEV_KEY", "", "setAppsFlyerKey(\"DEV_KEY\")")]
-    [InlineData("", "com.example.gunbreaker", "")]
-    public void AppsFlyerInitsOnlyWithKeyAndPackageName(string key, string package, string calls)
+    [InlineData("DEV_KEY", "", false, "setAppsFlyerKey(\"DEV_KEY\")")]
+    [InlineData("", "com.example.gunbreaker", false, "")]
+    [InlineData("DEV_KEY", "com.example.gunbreaker", true, "setAppsFlyerKey(\"DEV_KEY\"); setAppID(\"123456789\"); init(\"DEV_KEY\", \"AppsFlyerTrackerCallbacks\")")]
+    public void AppsFlyerInitsOnlyWithKeyAndThePlatformsAppID(string key, string package, bool iPhone, string calls)
     {
+        if (iPhone) EngineHost.Platform = RuntimePlatform.IPhonePlayer;
         Scene(x =>
         {
             var appsFlyer = x.Root.GetComponentInChildren<AppsFlyerManager>();
             appsFlyer.AppsFlyersKey = key;
             appsFlyer.AndroidPackageName = package;
+            appsFlyer.iOSAppID = "123456789";
         });
         Run(0.1f);
         Assert.Equal(calls, Calls(AppsFlyer.Calls));

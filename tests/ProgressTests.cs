@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -106,9 +107,21 @@ public class ProgressTests : EngineTest
         Assert.Equal("1,000", s.Coins.CurrentCoinsText.text);
         EngineHost.Focus(false);
         Assert.Equal("1000", Saved());
-        s.Coins.AddCoins(2000);
-        EngineHost.Quit();
-        Assert.Equal("3000", Saved());
+        s.Coins.AddCoins(2000.5);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a comma decimal separator from here on
+            EngineHost.Quit();
+            Assert.Equal("3000.5", Saved());
+            s = Scene();
+            Run(0.1f);
+            Assert.Equal(3000.5, s.Coins.Coins);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

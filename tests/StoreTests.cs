@@ -35,9 +35,16 @@ public class StoreTests : EngineTest
             card = MetaScene.Ui<GunBreakerIAPCard>(x);
             card.RewardKeyToCheck = Keys.GunBreakerCollection1;
             popUp = MetaScene.Ui<ChristmasPopUp>(x, false);
+            x.Ads.RewardedVideoWaitTime = 1f;
         });
         Run(0.1f);
         popUp.Show();
+        s.Ads.ShowInterstitial(); // no rewarded video while it plays: the wait gives up
+        popUp.GetReward();
+        Run(1.1f);
+        Assert.False(MNP.PreloaderShown);
+        Run(1f);
+        Assert.True(popUp.gameObject.activeSelf);
         popUp.GetReward();
         Run(1f);
         Assert.Equal(0, s.Coins.Coins); // the video plays
@@ -56,9 +63,10 @@ public class StoreTests : EngineTest
         Assert.Equal(1500, s.Coins.Coins);
         Assert.False(card.gameObject.activeSelf);
         Assert.Same(gun2, Gun.SelectedGun);
-        EngineHost.Quit();
+        EngineHost.Pause(true); // a suspended app may be killed with no OnDestroy
         Assert.Equal(new[] { "GunChristmasRewardKey", "GunBreakerCollection1", "GunBreakerMoney" },
             JsonUtility.FromJson<RewardsManager.RewardsManagerSession>(PlayerPrefs.GetString("rewards_session_key", "")).GivenRewards);
+        EngineHost.Quit();
 
         // The next start: the gift stays hidden and its bundle is not paid again.
         s = Scene(x =>

@@ -81,11 +81,13 @@ public class ViewTests : EngineTest
     }
 
     [Theory]
-    [InlineData(1125, 2436, -100f, 120f)]
-    [InlineData(1080, 1920, 50f, 20f)]
-    public void IphoneXScreenMovesTheTopAndBottomUI(int width, int height, float top, float bottom)
+    [InlineData(1125, 2436, true, -100f, 120f)]
+    [InlineData(1242, 2688, false, -100f, 120f)] // on an iPhone
+    [InlineData(1080, 1920, false, 50f, 20f)]
+    public void IphoneXScreenMovesTheTopAndBottomUI(int width, int height, bool editor, float top, float bottom)
     {
-        EngineHost.IsEditor = true;
+        EngineHost.IsEditor = editor;
+        EngineHost.Platform = RuntimePlatform.IPhonePlayer;
         EngineHost.ScreenWidth = width;
         EngineHost.ScreenHeight = height;
         IphoneXHandler h = Make<IphoneXHandler>();

@@ -1,5 +1,6 @@
 // Stand-in for the IronSource ads SDK's agent (IronSource.Agent). Nothing is fetched or shown:
-// the ads "play" for AdDuration seconds of the engine's unscaled time and then report closing.
+// the ads "play" for AdDuration seconds of the engine's unscaled time and then report closing; a rewarded
+// video played to its end reports its reward first.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -22,6 +23,7 @@ public class IronSource
     private bool bannerRequested;
     private float bannerRequestTime;
     private float adEndTime;
+    private bool closedEarly;
 
     // ---- Readable state for the host and tests (not part of the SDK) ----
 
@@ -43,6 +45,13 @@ public class IronSource
     public int AdsCompleted { get; private set; }
 
     private bool interstitialReady;
+
+    /// <summary>Host side: the player closes the playing ad before its end; it closes on the next frame, unrewarded.</summary>
+    public void CloseEarly()
+    {
+        closedEarly = PlayingAdUnit != null;
+        adEndTime = Time.unscaledTime;
+    }
 
     private bool Has(string unit) { return adUnits.Contains(unit); }
 
@@ -168,12 +177,17 @@ public class IronSource
         {
             string unit = PlayingAdUnit;
             PlayingAdUnit = null;
-            AdsCompleted++;
+            bool completed = !closedEarly;
+            closedEarly = false;
+            if (completed) AdsCompleted++;
             Debug.Log("IronSource: closed " + unit);
             if (unit == IronSourceAdUnits.INTERSTITIAL)
                 IronSourceEvents.RaiseInterstitialAdClosed();
             else
+            {
+                if (completed) IronSourceEvents.RaiseRewardedVideoAdRewarded(new IronSourcePlacement());
                 IronSourceEvents.RaiseRewardedVideoAdClosed();
+            }
         }
     }
 

@@ -52,6 +52,8 @@ namespace UnityEngine
             return m;
         }
 
+        public static int Max(int a, int b) => a > b ? a : b;
+
         public static int Abs(int value) => Math.Abs(value);
     }
 

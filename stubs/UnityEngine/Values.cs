@@ -83,6 +83,9 @@ namespace UnityEngine
             return new Vector3(current.x + dx * k, current.y + dy * k, current.z + dz * k);
         }
 
+        /// <summary>The smaller of each component.</summary>
+        public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
+
         public static float Distance(Vector3 a, Vector3 b)
         {
             float dx = a.x - b.x, dy = a.y - b.y, dz = a.z - b.z;
@@ -164,6 +167,7 @@ namespace UnityEngine
         public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f, 1f);
         public static Color green => new Color(0f, 1f, 0f, 1f);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
+        public static Color clear => new Color(0f, 0f, 0f, 0f);
 
         /// <summary>Component-wise interpolation with t clamped to [0, 1].</summary>
         public static Color Lerp(Color a, Color b, float t)

@@ -204,7 +204,7 @@ namespace GunBreaker.Managers
             {
                 if (_currentLevel != value)
                 {
-                    _currentLevel = Mathf.Clamp(value, 0, Levels.Count - 1);
+                    _currentLevel = Mathf.Clamp(value, 0, Mathf.Max(Levels.Count - 1, 0));
                     if (_currentLevel != value)
                     {
                         Debug.LogWarning("BlockLineManager => CurrentLevel value has been clamped.");
@@ -427,8 +427,8 @@ namespace GunBreaker.Managers
         private void Awake()
         {
             // Assigning 0 through the setter builds the starting pool and colour pattern, because
-            // _currentLevel begins at -1 and so differs. With an empty Levels list, the clamp
-            // range becomes 0 to -1.
+            // _currentLevel begins at -1 and so differs. With an empty Levels list, the level
+            // stays 0.
             CurrentLevel = 0;
 
             // Need to explicity pass the prefab name because the prefabs may already be active in scene before the Manager Awake.
@@ -583,17 +583,20 @@ namespace GunBreaker.Managers
         /// <returns></returns>
         private List<BlockCreationMeta> GetRandomizedBlockListToInstantiate(List<BlockCreationMeta> blockSelection, int blockCount)
         {
-            // Sorting by MaxBlocksPerLine, together with taking the first entry still under its
-            // cap, fills from the most limited entry first. Each entry is used up to its cap
-            // before the next is taken, and CreationRate has no effect here.
+            // Each slot is drawn by CreationRate among the entries still under their cap (see
+            // GetRandomPoolWithRange), so an entry with rate 0 never appears. Sorting by
+            // MaxBlocksPerLine only orders the ranges.
             List<BlockCreationMeta> sortedQuery = blockSelection.OrderBy(b => b.MaxBlocksPerLine).ToList();
 
             List<BlockCreationMeta> blocksToInstantiate = new List<BlockCreationMeta>();
             for (int i = 0; i < blockCount; i++)
             {
-                // Once every entry has reached its cap, no more entries are added, so the list can
-                // be shorter than blockCount.
-                var block = sortedQuery.Where(meta => meta.CreatedBlocks < meta.MaxBlocksPerLine).FirstOrDefault();
+                // Once every entry has reached its cap, or those left have rate 0, no more entries
+                // are added, so the list can be shorter than blockCount. The chosen range is the
+                // last non-empty one starting at or below the roll.
+                float chance = Random.Range(0f, 1f);
+                var block = GetRandomPoolWithRange(sortedQuery).Where(r => r.Value.Max > r.Value.Min)
+                    .LastOrDefault(r => r.Value.Min <= chance).Key;
                 if (block != null)
                 {
                     BlockCreationMeta meta = new BlockCreationMeta();

@@ -776,9 +776,11 @@ namespace GunBreaker.Managers
         /// <param name="qty">Qty.</param>
         private IEnumerator DoShootByQty(int qty, float rate)
         {
-            _readyToShoot = false;
+            // A single shot is the one fired below, after which the ring is ready again at once;
+            // more shots follow one rate apart.
+            _readyToShoot = qty <= 1;
 
-            bool shooting = true;
+            bool shooting = qty > 1;
 
             MainProjectileActor.Fire();
 

@@ -127,10 +127,19 @@ namespace GunBreaker.Managers
         {
         }
 
+        /// <summary>
+        /// A suspended app may be killed without OnDestroy, so the record is also saved on pause.
+        /// </summary>
+        void OnApplicationPause (bool pause)
+        {
+            if (pause)
+                OnDestroy ();
+        }
+
         void OnDestroy ()
         {
-            // Saved only on destroy, so rewards given in a session that ends without OnDestroy are
-            // lost.
+            // Saved on destroy and on pause; a session that ends with neither, such as a crash,
+            // loses the rewards given in it.
             PlayerPrefs.SetString (_currentSessionDataKey, JsonUtility.ToJson (_currentSession));
         }
     }

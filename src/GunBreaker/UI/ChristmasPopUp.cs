@@ -41,10 +41,11 @@ namespace GunBreaker.UI
         IEnumerator ShowRewardedAdThenGetReward()
         {
             MNP.ShowPreloader("", "");
-            // The preloader stays up and this waits, checking every frame, until a rewarded video
-            // can be shown.
-            yield return new WaitUntil(() => Singleton<AdManager>.I.CanShowRewardedVideo());
+            // The preloader stays up while this waits for a rewarded video, for at most
+            // AdManager.RewardedVideoWaitTime; with none by then it hides and nothing is shown.
+            yield return StartCoroutine(Singleton<AdManager>.I.WaitForRewardedVideo());
             MNP.HidePreloader();
+            if (!Singleton<AdManager>.I.CanShowRewardedVideo()) yield break;
             Singleton<AdManager>.I.ShowRewardedVideo();
             StartCoroutine(WaitForRewardedVideoIsFinished(3));
         }

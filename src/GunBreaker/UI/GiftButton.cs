@@ -30,6 +30,17 @@ namespace GunBreaker.UI
 
         }
 
+        /// <summary>
+        /// The rewards manager may outlive this button, so the handler is removed with it. The manager
+        /// is looked up, not created, since it may be gone already.
+        /// </summary>
+        void OnDestroy()
+        {
+            RewardsManager manager = FindObjectOfType<RewardsManager>();
+            if (manager)
+                manager.OnRewardGiven -= I_OnGunRewarded;
+        }
+
         // Update is called once per frame
         void Update()
         {

@@ -15,6 +15,7 @@ namespace UnityEngine
     {
         public static int TouchCount;
         public static bool IsEditor;
+        public static RuntimePlatform Platform = RuntimePlatform.Android;
         public static int ScreenWidth = 1080, ScreenHeight = 1920;
 
         /// <summary>The scene SceneManager.LoadScene last asked for.</summary>
@@ -141,6 +142,7 @@ namespace UnityEngine
             Input.axes.Clear();
             TouchCount = 0;
             IsEditor = false;
+            Platform = RuntimePlatform.Android;
             ScreenWidth = 1080;
             ScreenHeight = 1920;
             AudioListener.volume = 1f;

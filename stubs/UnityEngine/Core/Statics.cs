@@ -72,8 +72,13 @@ namespace UnityEngine
     {
         public static bool isEditor { get { return EngineHost.IsEditor; } }
 
+        public static RuntimePlatform platform { get { return EngineHost.Platform; } }
+
         public static int targetFrameRate { get; set; } = -1;
     }
+
+    /// <summary>The platforms the game tells apart.</summary>
+    public enum RuntimePlatform { IPhonePlayer, Android }
 
     public static class Screen
     {

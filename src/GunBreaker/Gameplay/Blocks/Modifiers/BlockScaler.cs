@@ -68,9 +68,10 @@ namespace GunBreaker.Gameplay.Blocks.Modifiers
             }
             else if (LevelsManager.I.CurrentLevel > 0)
             {
-                // Grows linearly, e.g. increase (0.1,0.1,0.1) at level 4 adds 0.4 on each axis.
-                sender.transform.localScale = sender.transform.localScale +
-                                              AutoScaleIncreasePerLevel*LevelsManager.I.CurrentLevel;
+                // Grows linearly, e.g. increase (0.1,0.1,0.1) at level 4 adds 0.4 on each axis, up
+                // to AutoMaxScale on each axis.
+                sender.transform.localScale = Vector3.Min(sender.transform.localScale +
+                                              AutoScaleIncreasePerLevel*LevelsManager.I.CurrentLevel, AutoMaxScale);
             }
         }
     }
