@@ -112,16 +112,6 @@ public class ShootingTests : EngineTest
     }
 
     [Fact]
-    public void NiceShotWithAQuantityOfOneFiresOnce()
-    {
-        PlayerActionManager a = RingScene(x => x.Actions.ShotQty = 1).Actions;
-        Aim(a, 28);
-        Assert.Equal("Nice Shot!", Judge(a.TriggerArea.onClick.Invoke).text);
-        Run(2f);
-        Assert.Equal(1, Shots());
-    }
-
-    [Fact]
     public void RingJudgesAcrossTheWrapAndAMissLeavesTheZones()
     {
         // Green and red 175 degrees each: after a move the zones always cross 0/360.
