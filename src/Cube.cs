@@ -38,7 +38,7 @@ public class Cube : MonoBehaviour
         startHP = HP;
         if (PlayerPrefs.HasKey("LastSessionCubeHP"))
         {
-            HP = (double)PlayerPrefs.GetFloat("LastSessionCubeHP");
+            HP = PlayerPrefs.GetFloat("LastSessionCubeHP");
             PlayerPrefs.DeleteKey("LastSessionCubeHP");
         }
         else
@@ -87,7 +87,7 @@ public class Cube : MonoBehaviour
                 if (Toolbox.Instance.ResolveComponent<DeviceManager>().EnableHaptics)
                     iOSHapticFeedback.Instance.Trigger(WeaponManager.Instance.OnTargetExplodesHaptic);
 
-                var ps = (Instantiate(ParticlesPrefab, transform.position, Quaternion.identity) as GameObject).GetComponent<ParticleSystem>();
+                var ps = Instantiate(ParticlesPrefab, transform.position, Quaternion.identity).GetComponent<ParticleSystem>();
                 var psCol = ps.colorOverLifetime;
                 var grad = psCol.color.gradient;
                 var gradColors = grad.colorKeys;

@@ -138,9 +138,9 @@ public class FloatingTextComponent : MonoBehaviour
             // This uses last frame's projected position, where negative z means the point is
             // behind the camera. The text and icon are hidden then, not the object, so this
             // coroutine runs on to its end and reset.
-            bool isInView = rectTransform.position.z < 0;
+            bool isBehindCamera = rectTransform.position.z < 0;
 
-            if (isInView) icon.color = Color.clear;
+            if (isBehindCamera) icon.color = Color.clear;
 
             transform.position = (onScreen == false ? cam.WorldToScreenPoint(startPosition) : startPosition);
 
@@ -150,7 +150,7 @@ public class FloatingTextComponent : MonoBehaviour
 
             icon.rectTransform.localPosition = new Vector3(x, y ,0);
 
-            text.enabled = !isInView;
+            text.enabled = !isBehindCamera;
             timer += Time.deltaTime;
             yield return null;
         }

@@ -34,7 +34,6 @@ public class OfflineManager : Singleton<OfflineManager>
             // The key holds the UTC time the app was left, as an OLE Automation date string written
             // with the invariant culture. Empty means no absence is pending.
             string lastPlayedDateStr = PlayerPrefs.GetString("OfflineTime", string.Empty);
-            bool isReset = true;
             if (lastPlayedDateStr != string.Empty)
             {
                 if (double.TryParse(lastPlayedDateStr, NumberStyles.Float, CultureInfo.InvariantCulture, out double lastPlayedDateOA))
@@ -47,15 +46,15 @@ public class OfflineManager : Singleton<OfflineManager>
                     // gives 30 × 0.5 = 15, which is capped to 10. At level index 4 that pays 10 ×
                     // 5 = 50.
                     int minutes = (int)(difInSeconds / MinOfflineSeconds);
-                    float offlintMilt = minutes * OfflineMultiplier;
+                    float profitMultiplier = minutes * OfflineMultiplier;
 
-                    if (offlintMilt > MaxOfflineMultiplier)
+                    if (profitMultiplier > MaxOfflineMultiplier)
                     {
-                        offlintMilt = MaxOfflineMultiplier;
+                        profitMultiplier = MaxOfflineMultiplier;
                     }
 
                     // Level index 0 still counts as 1.
-                    double profit = offlintMilt * Mathf.Clamp(LevelsManager.I.CurrentLevel + 1, 1, int.MaxValue);
+                    double profit = profitMultiplier * Mathf.Clamp(LevelsManager.I.CurrentLevel + 1, 1, int.MaxValue);
 
                     // No popup for absences up to MinOfflineSeconds, even though the stored time
                     // is cleared below. The profit to collect changes only with a popup, so a short
@@ -66,13 +65,9 @@ public class OfflineManager : Singleton<OfflineManager>
                         OfflineProfitPopUp.Show(offlineProfit);
                     }
                 }
-                // Always true here, so each resume clears the time even if parsing failed. Because
-                // pause and focus can both report a resume, the second call finds the key empty
-                // and shows nothing.
-                if (isReset)
-                {
-                    PlayerPrefs.SetString("OfflineTime", string.Empty);
-                }
+                // Each resume clears the time, even if parsing failed. Because pause and focus can
+                // both report a resume, the second call finds the key empty and shows nothing.
+                PlayerPrefs.SetString("OfflineTime", string.Empty);
             }     
         }
         else

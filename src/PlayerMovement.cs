@@ -15,9 +15,9 @@ public class PlayerMovement : MonoBehaviour
     [SerializeField] private float speed = 5f;
     [SerializeField] private float rotSpeed = 5f;
     /// <summary>
-    /// Holds a layer number, compared directly with GameObject.layer, not a bitmask.
+    /// The layer whose objects play the collision sound, compared directly with GameObject.layer.
     /// </summary>
-    private int layerMask = 8;
+    private int collisionSoundLayer = 8;
 
     void Start()
     {
@@ -66,7 +66,7 @@ public class PlayerMovement : MonoBehaviour
 
     void OnCollisionEnter(Collision collision)
     {
-        if (collision.gameObject.layer == layerMask)
+        if (collision.gameObject.layer == collisionSoundLayer)
         {
             AudioManager.instance.PlayClip(3, transform.position);
         }

@@ -275,7 +275,7 @@ public void FuryButtonWasTapped(){
 	private float ScheduleNextFuryPowerUpButtonAtRandom(float additionTime = 0){
         // The upgrade shortens the upper bound. With Min 10, Max 30 and an effect of 5, the wait
         // is drawn from 10 to 25 seconds.
-        float rnd = Random.Range(MinSpawnTimer, MaxSpawnTimer - (float)Upgrade.GetEffect(UpgradeType.FuryMaxSpawnPowerUp));
+        float rnd = Random.Range(MinSpawnTimer, MaxSpawnTimer - Upgrade.GetEffect(UpgradeType.FuryMaxSpawnPowerUp));
 		ScheduleNextFuryPowerUpButton(rnd + additionTime);
         return rnd;
 	}
@@ -422,7 +422,7 @@ public void FuryButtonWasTapped(){
 	#region scheduleMoneyPowerUpButton
 	
 	private float ScheduleNextMoneyPowerUpButtonAtRandom(float additionTime = 0){
-        float rnd = Random.Range(MinSpawnTimer, MaxSpawnTimer - (float) Upgrade.GetEffect(UpgradeType.MoneyMaxSpawnPowerUp));
+        float rnd = Random.Range(MinSpawnTimer, MaxSpawnTimer - Upgrade.GetEffect(UpgradeType.MoneyMaxSpawnPowerUp));
 		ScheduleNextMoneyPowerUpButton(rnd + additionTime);
         return rnd;
     }

@@ -64,7 +64,7 @@ public class SpeedManager : Singleton<SpeedManager>
 
 		// Each fill adds FillRate plus the Speed upgrade, capped at 1, and restarts the decay
 		// delay.
-		currentFill += FillRate + (float) Upgrade.GetEffect (UpgradeType.Speed);
+		currentFill += FillRate + Upgrade.GetEffect (UpgradeType.Speed);
 		if(currentFill > 1){
 			currentFill=1;
 		}

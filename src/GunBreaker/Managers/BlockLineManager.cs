@@ -456,9 +456,9 @@ namespace GunBreaker.Managers
             {
                 if (BlockLineContainer)
                 {
-                    // Camera mode 0 turns the line -90 degrees about Z; any other mode leaves it
+                    // RightSide turns the line -90 degrees about Z; any other mode leaves it
                     // unrotated.
-                    BlockLineContainer.transform.eulerAngles = new Vector3(0, 0, CameraManager.CameraMode == 0 ? -90 : 0);
+                    BlockLineContainer.transform.eulerAngles = new Vector3(0, 0, CameraManager.CameraMode == CameraMode.RightSide ? -90 : 0);
                 }
                 foreach (var block in _currentBlocks)
                 {

@@ -542,7 +542,7 @@ namespace GunBreaker.Managers
                         // EnableRageMode is not replaced every frame.
                         if (!_rageMode)
                         {
-                            bool handled = true;
+                            bool needsFallback = true;
                             // The level is clamped to the whitelist bounds, so tiers above the
                             // list length reuse the last entry.
                             int upgradeIndex = Mathf.Clamp((int)turretLevel, 0, GunBreaker.Managers.WeaponManager.Instance.TurretProjectilesWhitelist.Count-1);
@@ -550,24 +550,22 @@ namespace GunBreaker.Managers
                             {
                                 Gameplay.Weapons.GBExplodingProjectile neededProjectile = GunBreaker.Managers.WeaponManager.Instance.TurretProjectilesWhitelist[upgradeIndex];
 
-                                int totalBullets = -1;
                                 for (int i = 0; i < LeftTurretActor.bombList.Length; i++)
                                 {
                                     GBProjectileActor.projectile p = LeftTurretActor.bombList[i];
                                     if (p != null && p.bombPrefab.gameObject == neededProjectile.gameObject)
                                     {
-                                        totalBullets = i;
-                                        LeftTurretActor.bombType = totalBullets;
+                                        LeftTurretActor.bombType = i;
                                         // Cleared when the whitelisted prefab is found; if it
                                         // stays true, the fallback below picks by level instead.
-                                        handled = false;
+                                        needsFallback = false;
                                         break;
                                     }
                                 }
                             }
 
                             //Default enable a projectile other than the blacklisted
-                            if(handled && LeftTurretActor.bombList.Length > 0)
+                            if(needsFallback && LeftTurretActor.bombList.Length > 0)
                             {
 
                                 List<GBProjectileActor.projectile> posibilities = LeftTurretActor.bombList.ToList();
@@ -616,29 +614,27 @@ namespace GunBreaker.Managers
 
                         if (!_rageMode)
                         {
-                            bool handled = true;
+                            bool needsFallback = true;
 
                             int upgradeIndex = Mathf.Clamp((int)turretLevel, 0, Unify.Singleton<WeaponManager>.Instance.TurretProjectilesWhitelist.Count - 1);
                             if (Unify.Singleton<WeaponManager>.Instance.TurretProjectilesWhitelist.Count > 0)
                             {
                                 Gameplay.Weapons.GBExplodingProjectile neededProjectile = Unify.Singleton<WeaponManager>.Instance.TurretProjectilesWhitelist[upgradeIndex];
 
-                                int totalBullets = -1;
                                 for (int i = 0; i < RightTurretActor.bombList.Length; i++)
                                 {
                                     GBProjectileActor.projectile p = RightTurretActor.bombList[i];
                                     if (p != null && p.bombPrefab.gameObject == neededProjectile.gameObject)
                                     {
-                                        totalBullets = i;
-                                        RightTurretActor.bombType = totalBullets;
-                                        handled = false;
+                                        RightTurretActor.bombType = i;
+                                        needsFallback = false;
                                         break;
                                     }
                                 }
                             }
 
                             //Default enable a projectile other than the blacklisted
-                            if (handled && RightTurretActor.bombList.Length > 0)
+                            if (needsFallback && RightTurretActor.bombList.Length > 0)
                             {
 
                                 List<GBProjectileActor.projectile> posibilities = RightTurretActor.bombList.ToList();

@@ -17,10 +17,10 @@ namespace GunBreaker.UI
             if (Unify.Singleton<RewardsManager>.Instance.IsRewardGiven(RewardKeyToCheck))
                 gameObject.SetActive(false);
 
-            Unify.Singleton<RewardsManager>.Instance.OnRewardGiven += I_OnGunRewarded;
+            Unify.Singleton<RewardsManager>.Instance.OnRewardGiven += RewardsManager_OnRewardGiven;
         }
 
-        private void I_OnGunRewarded(RewardsManager sender, RewardsManager.RewardBundle target)
+        private void RewardsManager_OnRewardGiven(RewardsManager sender, RewardsManager.RewardBundle target)
         {
             // Rewards with any other key leave the card alone.
             if (target.RewardKey == RewardKeyToCheck)
@@ -36,7 +36,7 @@ namespace GunBreaker.UI
         {
             RewardsManager manager = FindObjectOfType<RewardsManager>();
             if (manager)
-                manager.OnRewardGiven -= I_OnGunRewarded;
+                manager.OnRewardGiven -= RewardsManager_OnRewardGiven;
         }
 
         // Update is called once per frame

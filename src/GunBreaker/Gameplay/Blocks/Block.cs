@@ -164,7 +164,7 @@ namespace GunBreaker.Gameplay.Blocks
 
         public virtual void Orientate(Vector3 rotation)
         {
-            Transform theTransform = (bool)ParentForPivoting ? ParentForPivoting : transform;
+            Transform theTransform = ParentForPivoting ? ParentForPivoting : transform;
 
             theTransform.rotation = Quaternion.Euler(rotation);
         }
@@ -321,13 +321,13 @@ namespace GunBreaker.Gameplay.Blocks
                 _onBlockDestroy(this);
             
             // The pivot parent is destroyed instead only when both are set.
-            GameObject theGameObject = (bool)ParentForPivoting && DestroyParentForPivotingOnDestroy ? ParentForPivoting.gameObject : gameObject;
+            GameObject theGameObject = ParentForPivoting && DestroyParentForPivotingOnDestroy ? ParentForPivoting.gameObject : gameObject;
             DestroyImmediate(theGameObject);
         }
 
         protected virtual void ProcessDestroyFX()
         {
-            ParticleSystem ps = (Instantiate(DestroyParticlesPrefab, transform.position, Quaternion.identity) as GameObject).GetComponent<ParticleSystem>();
+            ParticleSystem ps = Instantiate(DestroyParticlesPrefab, transform.position, Quaternion.identity).GetComponent<ParticleSystem>();
             ParticleSystem.ColorOverLifetimeModule psCol = ps.colorOverLifetime;
             Gradient grad = psCol.color.gradient;
             GradientColorKey[] gradColors = grad.colorKeys;
@@ -374,7 +374,7 @@ namespace GunBreaker.Gameplay.Blocks
             // gives 2 s.
             _moving = true;
 
-            Transform theTransform = (bool)ParentForPivoting ? ParentForPivoting : transform;
+            Transform theTransform = ParentForPivoting ? ParentForPivoting : transform;
 
             _moveTween = theTransform.DOBlendableLocalMoveBy(movement, 1 / speed).SetEase(MovementEase).OnComplete(() =>
             {

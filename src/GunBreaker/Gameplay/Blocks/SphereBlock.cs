@@ -80,7 +80,7 @@ namespace GunBreaker.Gameplay.Blocks
         }
         protected override void ProcessDestroyFX()
         {
-            GameObject destroyFX = Instantiate(DestroyParticlesPrefab, this.transform.position, Quaternion.identity);
+            Instantiate(DestroyParticlesPrefab, this.transform.position, Quaternion.identity);
 
         }
 
