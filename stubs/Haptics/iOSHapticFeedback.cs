@@ -17,9 +17,6 @@ public class iOSHapticFeedback
     /// <summary>Every type triggered, in order.</summary>
     public IReadOnlyList<iOSFeedbackType> Triggered { get { return triggered; } }
 
-    /// <summary>The last type triggered, or null.</summary>
-    public iOSFeedbackType? LastTriggered { get { return triggered.Count > 0 ? triggered[triggered.Count - 1] : (iOSFeedbackType?)null; } }
-
     public void Trigger(iOSFeedbackType feedbackType)
     {
         triggered.Add(feedbackType);

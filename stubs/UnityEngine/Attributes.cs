@@ -15,7 +15,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class HideInInspector : Attribute { }
 
-    /// <summary>An inspector slider range for a number field (named with the suffix, see GAPS E4).</summary>
+    /// <summary>An inspector slider range for a number field.</summary>
     [AttributeUsage(AttributeTargets.Field)]
     public class RangeAttribute : Attribute
     {

@@ -47,12 +47,11 @@ namespace UnityEngine
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     if (!IsSerializable(f.FieldType)) continue;
 
-                    FieldInfo field = f;
-                    JsonPropertyInfo p = info.CreateJsonPropertyInfo(field.FieldType, field.Name);
+                    JsonPropertyInfo p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
                     // Unity never writes null: empty strings, lists and default objects stand in.
-                    p.Get = o => field.GetValue(o) ?? Blank(field.FieldType);
+                    p.Get = o => f.GetValue(o) ?? Blank(f.FieldType);
                     // An explicit null keeps the field's current value.
-                    p.Set = (o, v) => { if (v != null) field.SetValue(o, v); };
+                    p.Set = (o, v) => { if (v != null) f.SetValue(o, v); };
                     info.Properties.Add(p);
                 }
             }

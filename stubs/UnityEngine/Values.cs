@@ -116,8 +116,7 @@ namespace UnityEngine
         /// <summary>Rotates z degrees about Z, then x about X, then y about Y, as Unity does.</summary>
         public static Quaternion Euler(float x, float y, float z)
         {
-            const float d2r = (float)(Math.PI / 180.0);
-            return FromSys(SysQ.CreateFromYawPitchRoll(y * d2r, x * d2r, z * d2r));
+            return FromSys(SysQ.CreateFromYawPitchRoll(y * Mathf.Deg2Rad, x * Mathf.Deg2Rad, z * Mathf.Deg2Rad));
         }
 
         public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);

@@ -75,11 +75,11 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Step(dt);
         }
 
-        private static void Broadcast(string message, bool startedOnly, object arg = null, bool withArg = false)
+        private static void Broadcast(string message, bool enabledAndStartedOnly, object arg = null, bool withArg = false)
         {
             foreach (var mb in World.behaviours.ToList())
             {
-                if (World.Live(mb) && (!startedOnly || mb.enabled && mb.started))
+                if (World.Live(mb) && (!enabledAndStartedOnly || mb.enabled && mb.started))
                 {
                     Messages.Send(mb, message, arg, withArg);
                 }

@@ -126,16 +126,14 @@ namespace UnityEngine
         [NonSerialized] internal bool prefabRoot;
         [NonSerialized] private Transform _transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, new Type[0]) { }
 
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
             World.gameObjects.Add(this);
-            Type tt = components.FirstOrDefault(t => typeof(Transform).IsAssignableFrom(t)) ?? typeof(Transform);
-            _transform = (Transform)Activator.CreateInstance(tt, true);
+            Type transformType = components.FirstOrDefault(t => typeof(Transform).IsAssignableFrom(t)) ?? typeof(Transform);
+            _transform = (Transform)Activator.CreateInstance(transformType, true);
             Attach(_transform);
             foreach (var t in components)
             {
@@ -339,8 +337,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
     }
 
     /// <summary>

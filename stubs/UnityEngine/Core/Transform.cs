@@ -78,7 +78,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The world rotation as Z, then X, then Y angles in degrees, each in [0, 360).</summary>
+        /// <summary>The world rotation as X, Y and Z angles in degrees (applied Z, then X, then Y), each in [0, 360).</summary>
         public Vector3 eulerAngles
         {
             get
@@ -120,8 +120,8 @@ namespace UnityEngine
             Reparent(p);
             position = pos;
             rotation = rot;
-            Sys.Vector3 ps = p == null ? Sys.Vector3.One : p.LossyScale();
-            _localScale = Vector3.FromSys(new Sys.Vector3(Div(scale.X, ps.X), Div(scale.Y, ps.Y), Div(scale.Z, ps.Z)));
+            Sys.Vector3 parentScale = p == null ? Sys.Vector3.One : p.LossyScale();
+            _localScale = Vector3.FromSys(new Sys.Vector3(Div(scale.X, parentScale.X), Div(scale.Y, parentScale.Y), Div(scale.Z, parentScale.Z)));
             World.HierarchyChanged(gameObject, was);
         }
 
@@ -154,7 +154,7 @@ namespace UnityEngine
 
         public void Translate(Vector3 translation, Space relativeTo)
         {
-            position = Vector3.FromSys(position.ToSys() + TransformDirection(translation).ToSys());
+            position = position + TransformDirection(translation);
         }
 
         public void Rotate(Vector3 eulers)

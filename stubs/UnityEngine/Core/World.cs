@@ -98,8 +98,7 @@ namespace UnityEngine
             if (Object.IsNull(obj)) return;
             if (obj is GameObject go)
             {
-                bool live = go.activeInHierarchy && !go.IsAsset;
-                DestroyTree(go, live);
+                DestroyTree(go);
                 if (go.transform.parentValue != null) go.transform.parentValue.children.Remove(go.transform);
             }
             else if (obj is Transform)
@@ -108,7 +107,7 @@ namespace UnityEngine
             }
             else if (obj is Component c)
             {
-                DestroyComponent(c, c.gameObject.activeInHierarchy && !c.gameObject.IsAsset);
+                DestroyComponent(c);
                 c.gameObject.components.Remove(c);
             }
             else
@@ -117,18 +116,18 @@ namespace UnityEngine
             }
         }
 
-        private static void DestroyTree(GameObject go, bool live)
+        private static void DestroyTree(GameObject go)
         {
-            foreach (var c in go.components.ToList()) DestroyComponent(c, live);
+            foreach (var c in go.components.ToList()) DestroyComponent(c);
             foreach (var child in go.transform.children.ToList())
             {
-                DestroyTree(child.gameObject, live && child.gameObject.activeSelfValue);
+                DestroyTree(child.gameObject);
             }
             go.destroyed = true;
             gameObjects.Remove(go);
         }
 
-        private static void DestroyComponent(Component c, bool live)
+        private static void DestroyComponent(Component c)
         {
             if (c is MonoBehaviour mb)
             {
@@ -213,16 +212,16 @@ namespace UnityEngine
             foreach (var c in source.components)
             {
                 if (c is Transform || c.destroyed) continue;
-                var cc = (Component)CreateInstance(c.GetType());
-                if (c is Behaviour b) ((Behaviour)cc).enabled = b.enabled;
-                copy.Attach(cc);
-                map[c] = cc;
+                var componentCopy = (Component)CreateInstance(c.GetType());
+                if (c is Behaviour b) ((Behaviour)componentCopy).enabled = b.enabled;
+                copy.Attach(componentCopy);
+                map[c] = componentCopy;
             }
             foreach (var child in source.transform.children)
             {
-                GameObject cc = CloneTree(child.gameObject, map);
-                cc.transform.Reparent(copy.transform);
-                cc.activeSelfValue = child.gameObject.activeSelfValue;
+                GameObject childCopy = CloneTree(child.gameObject, map);
+                childCopy.transform.Reparent(copy.transform);
+                childCopy.activeSelfValue = child.gameObject.activeSelfValue;
             }
             return copy;
         }
@@ -242,7 +241,7 @@ namespace UnityEngine
                 || t == typeof(Transform) || t == typeof(ScriptableObject);
         }
 
-        /// <summary>The fields the engine serializes: public or [SerializeField], not static, not [NonSerialized].
+        /// <summary>The fields the engine serializes: public or [SerializeField], not static, readonly, const or [NonSerialized].
         /// The stand-ins' own classes keep their state in private fields, so all of theirs count.</summary>
         private static bool IsSerialized(FieldInfo f)
         {
