@@ -60,8 +60,7 @@ public class GameScene
 
         s.NormalBlockPrefab = BlockPrefab("NormalBlock", 1, 10f, blockParticles);
         s.EndBlockPrefab = BlockPrefab("EndBlock", 2, 20f, blockParticles);
-        var endBlock = s.EndBlockPrefab.GetComponent<Block>();
-        endBlock.Modifiers.Add(s.EndBlockPrefab.AddComponent<EndBlockModifier>());
+        s.EndBlockPrefab.GetComponent<Block>().Modifiers.Add(s.EndBlockPrefab.AddComponent<EndBlockModifier>());
         EngineHost.RegisterResource("Prefabs/Blocks", s.NormalBlockPrefab);
         EngineHost.RegisterResource("Prefabs/Blocks", s.EndBlockPrefab);
 

@@ -13,7 +13,8 @@ using Object = UnityEngine.Object;
 /// </summary>
 public static class Program
 {
-    const float Frame = 1f / 30f;
+    const int FramesPerSecond = 30;
+    const float Frame = 1f / FramesPerSecond;
     const int Seconds = 60;
     const int FragmentsPerExplosion = 3;
 
@@ -27,7 +28,7 @@ public static class Program
 
         for (int second = 1; second <= Seconds; second++)
         {
-            for (int f = 0; f < 30; f++)
+            for (int f = 0; f < FramesPerSecond; f++)
             {
                 EngineHost.Step(Frame);
                 DeliverParticleCollisions(exploded);
@@ -36,7 +37,7 @@ public static class Program
             Print(scene, second);
         }
 
-        // The player leaves: pausing saves coins and the time away, quitting saves the level and the line.
+        // The player leaves: pausing saves coins, progress, rewards and the time away; quitting saves the line.
         EngineHost.Pause(true);
         EngineHost.Quit();
         EngineHost.SavePrefs(save);
@@ -80,10 +81,10 @@ public static class Program
         var popUps = new[] { scene.LevelUpPopUp.gameObject, scene.LevelUpPopUp.NewGunPopUp.gameObject, scene.PowerUps.PowerUpPopUp.gameObject, scene.PowerUps.CoinsBurstPopUp.gameObject,
             scene.Offline.OfflineProfitPopUp.gameObject, scene.PowerUps.FuryPowerUpButton.gameObject, scene.PowerUps.MoneyPowerUpButton.gameObject };
         string open = string.Join(", ", popUps.Where(p => p.activeSelf).Select(p => p.name));
-        Console.WriteLine(string.Format("{0,3}s  level {1}  {2}  coins {3}  blocks {4}  damage {5}{6}{7}", second,
+        Console.WriteLine("{0,3}s  level {1}  {2}  coins {3}  blocks {4}  damage {5}{6}{7}", second,
             scene.Levels.CurrentLevelText.text, scene.Levels.CurrentLevelTarget.text, scene.Coins.TotalCoinsText.text,
             scene.BlockLine.CurrentAliveBlocks.Count, scene.PowerCard.EffectText.text,
             scene.PowerUps.furyPowerUpOn ? "  FURY" : scene.PowerUps.moneyPowerUpOn ? "  MONEY" : "",
-            open.Length > 0 ? "  [" + open + "]" : ""));
+            open.Length > 0 ? "  [" + open + "]" : "");
     }
 }

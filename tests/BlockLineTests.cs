@@ -9,11 +9,11 @@ using UnityEngine;
 using Xunit;
 using Random = UnityEngine.Random;
 
-/// <summary>Jobs 2 and 4: the block line and its restore.</summary>
+/// <summary>The block line and its restore.</summary>
 public class BlockLineTests : EngineTest
 {
     const string Session = "last_blockline_session";
-    static readonly Color Red = new Color(1, 0, 0), Blue = new Color(0, 0, 1), Cyan = new Color(0, 1, 1), Magenta = new Color(1, 0, 1);
+    static readonly Color Cyan = new Color(0, 1, 1), Magenta = new Color(1, 0, 1);
 
     [Fact]
     public void LineIsBuiltShotFrontFirstRealignedAndReplaced()
@@ -161,7 +161,7 @@ public class BlockLineTests : EngineTest
         GameScene s = Scene(x => x.Ads.TitleScreenOff = true);
         Run(0.1f);
         List<Block> line = Line(s);
-        RunUntil(() => line[1].CurrentHP < line[1].MaxHP / 2); // tinted by one hit
+        RunUntil(() => line[1].CurrentHP < line[1].MaxHP / 2); // under half HP, so tinted
         string saved = Describe(Line(s));
         Assert.Equal(4, Line(s).Count);
 

@@ -10,7 +10,7 @@ using Xunit;
 using M = GunBreaker.Gameplay.Blocks.Block.BlockModifierTypes;
 using Object = UnityEngine.Object;
 
-/// <summary>Job 3: blocks and modifiers.</summary>
+/// <summary>Blocks and modifiers.</summary>
 public class BlockTests : EngineTest
 {
     [Fact]
@@ -132,8 +132,7 @@ public class BlockTests : EngineTest
         {
             x.Ads.TitleScreenOff = true;
             GameObject p = BlockPrefab<AnimatedBlock>("Animated", x);
-            var a = p.GetComponent<AnimatedBlock>();
-            a.Animator = p.AddComponent<Animator>();
+            p.GetComponent<AnimatedBlock>().Animator = p.AddComponent<Animator>();
             var shell = new GameObject("Shell");
             shell.transform.SetParent(p.transform);
             shell.AddComponent<MeshRenderer>();
@@ -285,7 +284,7 @@ public class BlockTests : EngineTest
         Assert.Equal(b.transform.position, target("BlockScaleMagnitude").position);
     }
 
-    static readonly Color Red = new Color(1, 0, 0), Black = new Color(0, 0, 0), Blue = new Color(0, 0, 1);
+    static readonly Color Black = new Color(0, 0, 0);
 
     static Block Spawn(GameObject prefab, Action<Block> set = null)
     {

@@ -9,10 +9,12 @@ using Xunit;
 /// </summary>
 public abstract class EngineTest : IDisposable
 {
+    protected static readonly Color Red = new Color(1, 0, 0), Blue = new Color(0, 0, 1);
+
     protected EngineTest()
     {
         EngineHost.Reset();
-        CameraManager.CameraMode = 0;
+        CameraManager.CameraMode = CameraMode.RightSide;
     }
 
     public void Dispose()
@@ -20,7 +22,7 @@ public abstract class EngineTest : IDisposable
         EngineHost.Reset();
     }
 
-    /// <summary>The example's scene, changed by configure before it loads, as the program joins it.</summary>
+    /// <summary>The example's scene as the program builds it, changed by configure before it loads.</summary>
     protected static GameScene Scene(Action<GameScene> configure = null)
     {
         GameScene scene = GameScene.Build();
@@ -34,9 +36,9 @@ public abstract class EngineTest : IDisposable
     }
 
     /// <summary>A new scene object with the component, inactive until the test activates it.</summary>
-    protected static T Make<T>(string name = null) where T : Component
+    protected static T Make<T>() where T : Component
     {
-        var go = new GameObject(name ?? typeof(T).Name);
+        var go = new GameObject(typeof(T).Name);
         go.SetActive(false);
         return go.AddComponent<T>();
     }

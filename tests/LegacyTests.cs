@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 24, 25 and 26: the legacy cube row, floating text and the walker, small components.</summary>
+/// <summary>The legacy cube row, floating text and the walker, small components.</summary>
 public class LegacyTests : EngineTest
 {
     /// <summary>Sets a serialized private field, as the scene's saved values do.</summary>
@@ -156,7 +156,7 @@ public class LegacyTests : EngineTest
         {
             for (int i = 0; i < frames; i++)
             {
-                EngineHost.Step(1 / 60f);
+                EngineHost.Step();
                 zone.gameObject.SendMessage("OnTriggerStay", player.GetComponent<Collider>());
             }
         }
@@ -217,7 +217,7 @@ public class LegacyTests : EngineTest
         var ys = new List<float>();
         for (int i = 0; i < 600; i++)
         {
-            EngineHost.Step(1 / 60f);
+            EngineHost.Step();
             ys.Add(croc.crocodileGraphic.position.y);
         }
         int top = ys.FindIndex(y => y >= 4.5f), bottom = ys.FindIndex(y => y <= -4.5f);
@@ -237,10 +237,10 @@ public class LegacyTests : EngineTest
         var timed = On<destroyMe>(d => d.deathtimer = 1f);
         var label = On<AnimatedText>();
 
-        for (int i = 0; i < 3; i++) EngineHost.Step(1 / 60f);
+        for (int i = 0; i < 3; i++) EngineHost.Step();
         Assert.Equal(40f, spin.transform.eulerAngles.z, 2);
         label.DoOnAnimationEnd();
-        EngineHost.Step(1 / 60f);
+        EngineHost.Step();
         Assert.True(label == null);
         Run(0.9f);
         Assert.True(timed != null);

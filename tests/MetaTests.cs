@@ -31,7 +31,7 @@ static class MetaScene
     }
 }
 
-/// <summary>Jobs 16, 17, 20, 21: offline profit, guns, ads, analytics start-up.</summary>
+/// <summary>Offline profit, guns, ads, analytics start-up.</summary>
 public class MetaTests : EngineTest
 {
     static string Ago(double seconds) => DateTime.UtcNow.AddSeconds(-seconds).ToOADate().ToString();

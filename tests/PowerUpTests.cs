@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 13, 14 and 15: timed power-ups, persistent power-ups and the speed boost.</summary>
+/// <summary>Timed power-ups, persistent power-ups and the speed boost.</summary>
 public class PowerUpTests : EngineTest
 {
     [Fact]
@@ -27,11 +27,11 @@ public class PowerUpTests : EngineTest
         Assert.True(!popUp.gameObject.activeSelf && p.FuryPowerUpIndicaror.gameObject.activeSelf);
         Assert.Equal(0.5f, p.FuryPowerUpIndicaror.GetComponentInChildren<Image>().fillAmount, 1);
         Assert.Equal((2f, 2f), (p.fireRateMultipliyer, p.damageMultipliyer));
-        Assert.True(Shield(s));
+        Assert.True(ShieldRaised(s));
 
         Run(5.1f);
         Assert.Equal((1f, 1f), (p.fireRateMultipliyer, p.damageMultipliyer));
-        Assert.False(p.furyPowerUpOn || p.FuryPowerUpIndicaror.gameObject.activeSelf || Shield(s));
+        Assert.False(p.furyPowerUpOn || p.FuryPowerUpIndicaror.gameObject.activeSelf || ShieldRaised(s));
     }
 
     [Fact]
@@ -59,7 +59,7 @@ public class PowerUpTests : EngineTest
         bool was = false;
         while (Time.unscaledTime < 80f)
         {
-            EngineHost.Step(1 / 60f);
+            EngineHost.Step();
             bool on = p.FuryPowerUpButton.gameObject.activeSelf || p.MoneyPowerUpButton.gameObject.activeSelf;
             if (on && !was)
                 shown.Add((Time.unscaledTime, p.TapHand.gameObject.activeSelf));
@@ -88,7 +88,7 @@ public class PowerUpTests : EngineTest
         var bursts = new HashSet<ExplosionParticlesMoneyBonus>();
         for (int i = 0; i < 23 * 60; i++)
         {
-            EngineHost.Step(1 / 60f);
+            EngineHost.Step();
             bursts.UnionWith(Object.FindObjectsOfType<ExplosionParticlesMoneyBonus>());
         }
         Assert.InRange(bursts.Count, 19, 21);
@@ -164,7 +164,7 @@ public class PowerUpTests : EngineTest
         Run(15.1f);
         Assert.False(s.Actions.RageMode);
 
-        // Level 1 refills at 12 a second to 100; no pop-up while refilling.
+        // Power-up level 1 (card level 3) refills at 12 a second to 100; no pop-up while refilling.
         Run(4f);
         Assert.Equal(0.5f, fury.FillToReadyImage.fillAmount, 1);
         fury.ActivatePowerUp();
@@ -220,7 +220,7 @@ public class PowerUpTests : EngineTest
         Run(0.1f);
         refill.Collect(false);
         Run(6f);
-        Assert.Equal((true, true, 2f, true), (s.Actions.RageMode, s.PowerUps.furyPowerUpOn, s.PowerUps.damageMultipliyer, Shield(s)));
+        Assert.Equal((true, true, 2f, true), (s.Actions.RageMode, s.PowerUps.furyPowerUpOn, s.PowerUps.damageMultipliyer, ShieldRaised(s)));
     }
 
     [Fact]
@@ -256,7 +256,7 @@ public class PowerUpTests : EngineTest
         Assert.Equal((1f, 2f), (s.Speed.FillImage.fillAmount, Time.timeScale));
     }
 
-    static bool Shield(GameScene s)
+    static bool ShieldRaised(GameScene s)
     {
         return s.Gun.GunObject.GetComponentInChildren<MeshRenderer>();
     }

@@ -5,10 +5,10 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>Jobs 8, 9 and 10: levels, the level-up reward and coins.</summary>
+/// <summary>Levels, the level-up reward and coins.</summary>
 public class ProgressTests : EngineTest
 {
-    const string M = "<size=30> </size><size=45>M</size>";
+    const string MillionSuffix = "<size=30> </size><size=45>M</size>";
 
     [Fact]
     public void ClearedLineFillsProgressSavesAndLevelsUp()
@@ -100,20 +100,20 @@ public class ProgressTests : EngineTest
 
         EngineHost.Pause(false);
         EngineHost.Focus(true);
-        Assert.Equal("1000", Saved());
+        Assert.Equal("1000", SavedCoins());
         EngineHost.Pause(true);
-        Assert.Equal("1011", Saved());
+        Assert.Equal("1011", SavedCoins());
         s.Coins.AddCoins(-11);
         Assert.Equal("1,000", s.Coins.CurrentCoinsText.text);
         EngineHost.Focus(false);
-        Assert.Equal("1000", Saved());
+        Assert.Equal("1000", SavedCoins());
         s.Coins.AddCoins(2000.5);
         CultureInfo culture = CultureInfo.CurrentCulture;
         try
         {
             CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a comma decimal separator from here on
             EngineHost.Quit();
-            Assert.Equal("3000.5", Saved());
+            Assert.Equal("3000.5", SavedCoins());
             s = Scene();
             Run(0.1f);
             Assert.Equal(3000.5, s.Coins.Coins);
@@ -190,8 +190,8 @@ public class ProgressTests : EngineTest
 
     [Theory]
     [InlineData("999999", 0, "999,999")]
-    [InlineData("1234567", 0, "1.23" + M)]
-    [InlineData("500000", 1, "0.50" + M)]
+    [InlineData("1234567", 0, "1.23" + MillionSuffix)]
+    [InlineData("500000", 1, "0.50" + MillionSuffix)]
     [InlineData("2500000000", 0, "2.50<size=30> </size><size=45>B</size>")]
     [InlineData("999999999", 0, "1.00<size=30> </size><size=45>B</size>")]
     public void CoinsLabelSeparatesThousandsThenShowsMillionsAndUp(string coins, int millionReached, string label)
@@ -210,10 +210,10 @@ public class ProgressTests : EngineTest
         GameScene s = Scene();
         Run(0.1f);
         s.Coins.AddCoins(1);
-        Assert.Equal("1.00" + M, s.Coins.CurrentCoinsText.text);
+        Assert.Equal("1.00" + MillionSuffix, s.Coins.CurrentCoinsText.text);
         Assert.Equal(1, PlayerPrefs.GetInt("CoinsMillionReached"));
         s.Coins.AddCoins(-600000);
-        Assert.Equal("0.40" + M, s.Coins.CurrentCoinsText.text);
+        Assert.Equal("0.40" + MillionSuffix, s.Coins.CurrentCoinsText.text);
         Assert.Equal("400,000", s.Coins.TotalCoinsText.text);
     }
 
@@ -261,7 +261,7 @@ public class ProgressTests : EngineTest
         return Scene(x => { x.Ads.TitleScreenOff = true; configure?.Invoke(x); });
     }
 
-    static string Saved()
+    static string SavedCoins()
     {
         return PlayerPrefs.GetString("Coins", null);
     }

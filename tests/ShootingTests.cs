@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 5, 6 and 7: the shooting ring, the guns firing and the turrets.</summary>
+/// <summary>The shooting ring, the guns firing and the turrets.</summary>
 public class ShootingTests : EngineTest
 {
     /// <summary>The angle a ring part is drawn at (the ring turns clockwise).</summary>

@@ -2,7 +2,7 @@ using GunBreaker.Managers;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 1: start and title screen.</summary>
+/// <summary>Start and title screen.</summary>
 public class StartTests : EngineTest
 {
     [Fact]

@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 using Keys = GunBreaker.Managers.RewardsManager.RewardKeys;
 
-/// <summary>Jobs 18 and 19: rewards and purchases.</summary>
+/// <summary>Rewards and purchases.</summary>
 public class StoreTests : EngineTest
 {
     static Gun RewardGun(GameScene s, Keys key, int money, int gunId)

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 11 and 12: the upgrade shop and the rewarded upgrade.</summary>
+/// <summary>The upgrade shop and the rewarded upgrade.</summary>
 public class UpgradeTests : EngineTest
 {
     [Fact]

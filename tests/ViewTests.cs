@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 22 and 23: camera and view, settings.</summary>
+/// <summary>Camera and view, settings.</summary>
 public class ViewTests : EngineTest
 {
     [Fact]
@@ -34,7 +34,7 @@ public class ViewTests : EngineTest
         Assert.True(c.ThirdPersonCamera.gameObject.activeSelf);
         Assert.False(c.CircleCamera.gameObject.activeSelf);
         Assert.Same(c.TPCameraButtonSprite, c.CameraButtonImage.sprite);
-        Assert.Equal(0, CameraManager.CameraMode);
+        Assert.Equal(CameraMode.RightSide, CameraManager.CameraMode);
     }
 
     [Fact]
@@ -47,7 +47,7 @@ public class ViewTests : EngineTest
         Assert.False(s.Cameras.CameraTapHandGO.activeSelf);
 
         EngineHost.Reset();
-        CameraManager.CameraMode = 0;
+        CameraManager.CameraMode = CameraMode.RightSide;
         PlayerPrefs.SetInt("CameraTapHand", 1);
         s = Scene();
         Run(4f);
