@@ -110,14 +110,14 @@ public class CubeSpawner : MonoBehaviour
 
     void OnApplicationQuit()
     {
-        // Holds the cubes still alive. Only their count and the front cube's HP are saved, and the
-        // rebuilt row starts from position 0.
-        List<Cube> destroyedCubes = CurrentCubes.Where(c => c != null).ToList();
+        // Only the alive cubes' count and the front cube's HP are saved, and the rebuilt row
+        // starts from position 0.
+        List<Cube> aliveCubes = CurrentCubes.Where(c => c != null).ToList();
 
-        if (destroyedCubes.Count > 0)
+        if (aliveCubes.Count > 0)
         {
-            PlayerPrefs.SetInt("LastSessionCubes", destroyedCubes.Count);
-            PlayerPrefs.SetFloat("LastSessionCubeHP", (float)destroyedCubes.First().HP);
+            PlayerPrefs.SetInt("LastSessionCubes", aliveCubes.Count);
+            PlayerPrefs.SetFloat("LastSessionCubeHP", (float)aliveCubes.First().HP);
         }else if ( WhiteCube.CurrentWhiteCube != null)
         {
             PlayerPrefs.SetFloat("LastSessionWhiteCube", (float)WhiteCube.CurrentWhiteCube.StartHP);
