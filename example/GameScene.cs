@@ -273,12 +273,12 @@ public class GameScene
     }
 
     /// <summary>A new object with the component: a UI element under the canvas, a plain object elsewhere.</summary>
-    static T Add<T>(string name, Transform parent) where T : Component
+    public static T Add<T>(string name, Transform parent) where T : Component
     {
         return (parent is RectTransform ? UI(name, parent).gameObject : Make(name, parent)).AddComponent<T>();
     }
 
-    static GameObject Prefab(string name)
+    public static GameObject Prefab(string name)
     {
         var go = new GameObject(name);
         EngineHost.MarkPrefab(go);
@@ -336,7 +336,7 @@ public class GameScene
         return indicator;
     }
 
-    static T Card<T>(UpgradeType type, float effect, float step, int price, Transform parent) where T : Upgrade
+    public static T Card<T>(UpgradeType type, float effect, float step, int price, Transform parent) where T : Upgrade
     {
         T card = Add<T>(type + "Card", parent);
         card.Type = type;

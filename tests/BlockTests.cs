@@ -110,7 +110,7 @@ public class BlockTests : EngineTest
         var scaler = prefab.AddComponent<BlockScaler>();
         scaler.AutoScaleIncreasePerLevel = new Vector3(0.1f, 0.1f, 0.1f);
         var fx = prefab.AddComponent<AdditionalDamageFX>();
-        fx.DamageFXPrefabs.Add(Prefab("Spark"));
+        fx.DamageFXPrefabs.Add(GameScene.Prefab("Spark"));
         prefab.GetComponent<Block>().Modifiers.AddRange(new BaseBlockModifier[] { scaler, fx });
         EngineHost.Step();
         s.PowerUps.QuickFuryPowerUpOn();
@@ -245,7 +245,7 @@ public class BlockTests : EngineTest
         GameScene s = Scene();
         var anchor = new GameObject("Anchor") { tag = "FXAnchor" };
         anchor.transform.position = new Vector3(0, 5, 0);
-        GameObject sparkA = Prefab("SparkA"), sparkB = Prefab("SparkB");
+        GameObject sparkA = GameScene.Prefab("SparkA"), sparkB = GameScene.Prefab("SparkB");
         sparkA.AddComponent<Collider>();
         var fit = sparkA.AddComponent<ParticleBlockTransformHandler>();
         fit.TransformMetas = Enum.GetValues<ParticleBlockTransformHandler.ScaleMethods>().Select(m =>
@@ -294,16 +294,9 @@ public class BlockTests : EngineTest
         return b;
     }
 
-    static GameObject Prefab(string name)
-    {
-        var go = new GameObject(name);
-        EngineHost.MarkPrefab(go);
-        return go;
-    }
-
     static GameObject BlockPrefab<T>(string name, GameScene s) where T : Block
     {
-        GameObject go = Prefab(name);
+        GameObject go = GameScene.Prefab(name);
         go.AddComponent<MeshRenderer>();
         T b = go.AddComponent<T>();
         b.InitialHP = 10;

@@ -116,7 +116,7 @@ public class PowerUpTests : EngineTest
         PowerUpV2PopUp popUp = null;
         GameScene s = Scene(x =>
         {
-            card = UpgradeTests.Card<PowerUpV2Card>(x, UpgradeType.PowerUp1, 1f, 1f);
+            card = GameScene.Card<PowerUpV2Card>(UpgradeType.PowerUp1, 1f, 1f, 100, x.Root.transform);
             (fury, popUp) = Persistent(x, PowerUpV2.PowerUpTypes.Fury);
         });
         Run(0.1f);
@@ -146,7 +146,7 @@ public class PowerUpTests : EngineTest
         (PowerUpV2, PowerUpV2PopUp) made = default;
         GameScene s = Scene(x =>
         {
-            UpgradeTests.Card<PowerUpV2Card>(x, UpgradeType.PowerUp1, 1f, 1f);
+            GameScene.Card<PowerUpV2Card>(UpgradeType.PowerUp1, 1f, 1f, 100, x.Root.transform);
             made = Persistent(x, PowerUpV2.PowerUpTypes.Fury);
         });
         (fury, popUp) = made;
@@ -191,8 +191,8 @@ public class PowerUpTests : EngineTest
         PowerUpV2PopUp furyPopUp = null, moneyPopUp = null;
         Scene(x =>
         {
-            UpgradeTests.Card<PowerUpV2Card>(x, UpgradeType.PowerUp1, 1f, 1f);
-            UpgradeTests.Card<PowerUpV2Card>(x, UpgradeType.PowerUp2, 1f, 1f);
+            GameScene.Card<PowerUpV2Card>(UpgradeType.PowerUp1, 1f, 1f, 100, x.Root.transform);
+            GameScene.Card<PowerUpV2Card>(UpgradeType.PowerUp2, 1f, 1f, 100, x.Root.transform);
             (fury, furyPopUp) = Persistent(x, PowerUpV2.PowerUpTypes.Fury);
             (money, moneyPopUp) = Persistent(x, PowerUpV2.PowerUpTypes.Money);
         });
@@ -264,14 +264,14 @@ public class PowerUpTests : EngineTest
     /// <summary>A persistent power-up with its fills and refill pop-up, linked in the manager.</summary>
     static (PowerUpV2, PowerUpV2PopUp) Persistent(GameScene s, PowerUpV2.PowerUpTypes type)
     {
-        var power = UpgradeTests.Child(s.Root, type + "V2").AddComponent<PowerUpV2>();
+        var power = GameScene.Add<PowerUpV2>(type + "V2", s.Root.transform);
         power.PowerUpType = type;
         power.CustomProjectileIndex = 1;
-        power.FillToUseImage = UpgradeTests.Child(power.gameObject, "Use").AddComponent<Image>();
-        power.FillToReadyImage = UpgradeTests.Child(power.gameObject, "Ready").AddComponent<Image>();
-        var popUp = UpgradeTests.Child(s.Root, type + "V2PopUp").AddComponent<PowerUpV2PopUp>();
-        popUp.CollectText = UpgradeTests.Child(popUp.gameObject, "Collect").AddComponent<Text>();
-        popUp.CollectX3Text = UpgradeTests.Child(popUp.gameObject, "CollectX3").AddComponent<Text>();
+        power.FillToUseImage = GameScene.Add<Image>("Use", power.transform);
+        power.FillToReadyImage = GameScene.Add<Image>("Ready", power.transform);
+        var popUp = GameScene.Add<PowerUpV2PopUp>(type + "V2PopUp", s.Root.transform);
+        popUp.CollectText = GameScene.Add<Text>("Collect", popUp.transform);
+        popUp.CollectX3Text = GameScene.Add<Text>("CollectX3", popUp.transform);
         popUp.gameObject.SetActive(false);
         s.PowerUps.PersistentPowerUpsAndPopUps.Add(new PowerUpManager.PersistentPowerUpPopUpLink { PowerUp = power, PopUp = popUp });
         return (power, popUp);

@@ -1,7 +1,6 @@
 using System.Linq;
 using GunBreaker.UI;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The upgrade shop and the rewarded upgrade.</summary>
@@ -50,8 +49,8 @@ public class UpgradeTests : EngineTest
         PlayerPrefs.SetInt("UpgradeFuryDurationPowerUp", 2);
         GameScene s = Scene(x =>
         {
-            Card<Upgrade>(x, UpgradeType.FuryDurationPowerUp, 1f, 1f);
-            Card<Upgrade>(x, UpgradeType.MoneyDurationPowerUp, 3f, 1f);
+            GameScene.Card<Upgrade>(UpgradeType.FuryDurationPowerUp, 1f, 1f, 100, x.Root.transform);
+            GameScene.Card<Upgrade>(UpgradeType.MoneyDurationPowerUp, 3f, 1f, 100, x.Root.transform);
         });
         Run(0.1f);
 
@@ -120,30 +119,9 @@ public class UpgradeTests : EngineTest
 
     static RewardedVideoUpgrade Rewarded(GameScene s, RewardedUpgradeType type, float duration)
     {
-        var reward = Child(s.Root, type.ToString()).AddComponent<RewardedVideoUpgrade>();
+        var reward = GameScene.Add<RewardedVideoUpgrade>(type.ToString(), s.Root.transform);
         reward.Type = type;
         reward.Duration = duration;
         return reward;
-    }
-
-    internal static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
-
-    internal static T Card<T>(GameScene s, UpgradeType type, float effect, float step) where T : Upgrade
-    {
-        T card = Child(s.Root, type + "Card").AddComponent<T>();
-        card.Type = type;
-        card.StartEffect = effect;
-        card.EffectIncreasePerLevel = step;
-        card.StartPrice = 100;
-        card.PriceIncreasePerLevel = 0.5f;
-        card.EffectText = Child(card.gameObject, "Effect").AddComponent<Text>();
-        card.LevelText = Child(card.gameObject, "Level").AddComponent<Text>();
-        card.PriceText = Child(card.gameObject, "Price").AddComponent<Text>();
-        return card;
     }
 }
